@@ -37,7 +37,7 @@ namespace Ralvenor.Drivers
         {
             // The wrapper's list is refreshed first, because initializeDeviceInfoList only copies
             // whatever the wrapper currently holds.
-            DriverFTD2XXDynWrapper.GetDeviceInfoDetail();
+            DriverFTD2XXDynWrapper.ReloadDeviceInfoList();
             this.initializeDeviceInfoList();
         }
 

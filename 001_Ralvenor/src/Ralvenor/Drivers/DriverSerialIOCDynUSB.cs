@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.IO.Ports;
 using System.Threading;
-using DriverBase4;
 
 namespace Ralvenor.Drivers
 {
@@ -63,9 +62,9 @@ namespace Ralvenor.Drivers
             if (!DriverFTD2XXDynWrapper.IsLibraryLoaded)  return (false); // Driver not available !!!
             bool returnVal = false;
             DeviceIdentifier deviceIdentifier = new DeviceIdentifier(identifier);
-            if (deviceIdentifier.PortOpenFlag == PortOpenFlags.OPEN_BY_HANDLE)
+            if (deviceIdentifier.PortOpenFlag == PortOpenFlags.OPEN_BY_LISTINDEX)
             {
-                // OPEN_BY_HANDLE treats the identifier as an index into the device list; an index
+                // OPEN_BY_LISTINDEX treats the identifier as an index into the device list; an index
                 // past the end returns false instead of throwing.
                 if(deviceIdentifier.IdentifierListIndex < DriverFTD2XXDynWrapper.DeviceInfoList.Length)
                 { 
@@ -219,7 +218,7 @@ namespace Ralvenor.Drivers
         /// </summary>
         public override void Open()
         {
-            if (deviceIdentifier.PortOpenFlag == PortOpenFlags.OPEN_BY_HANDLE)
+            if (deviceIdentifier.PortOpenFlag == PortOpenFlags.OPEN_BY_LISTINDEX)
             {
                 driver.Open(deviceIdentifier.IdentifierListIndex);
             }

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.IO.Ports;
-using DriverBase4;
 
 namespace Ralvenor.Drivers
 {

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using System.Xml;
 using Ralvenor.Drivers.DriverMBus.Models.MBus;
-using Ralvenor.Drivers.DriverMBus.Protocol.MBus;
 
 namespace Ralvenor.Drivers.DriverMBus
 {

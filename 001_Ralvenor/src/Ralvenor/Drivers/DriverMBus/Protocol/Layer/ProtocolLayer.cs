@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Ralvenor.General;
 using Ralvenor.Drivers.DriverMBus.Models;
 using System.Threading;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Data;
 using Ralvenor.Drivers.DriverMBus.Models;
 using Ralvenor.Drivers.DriverMBus.Models.Layer;
-using Ralvenor.Drivers.DriverMBus.Models.Layer.CFieldControl;
+using static Ralvenor.Drivers.DriverMBus.Models.Layer.CFieldControl;
 using Ralvenor.Drivers.DriverMBus.Models.Telegrams;
 using Ralvenor.Drivers.DriverMBus.Models.MBus;
 using Ralvenor.Drivers.DriverMBus.Converter;
@@ -796,7 +796,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             LayerDataDLL data = message.LayerData as LayerDataDLL;
 
             // ACK
-            if (data.FrameType == FrameTypes.Simple_ACK)
+            if (data.FrameType == ProtocolLayerStdDLL.FrameTypes.SingleCharacter)
             {
                 incomingACK(data);
                 return;

@@ -21,7 +21,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
 			else if (message.MessageType==ProtocolLayerMessage.MessageTypes.Incoming)
 			{
 				LayerDataDLL response = message.LayerData as LayerDataDLL;
-				if (response.FrameType != DriverMBus.Protocol.Layer.Std.ProtocolLayerStdDLL.FrameTypes.SingleCharacter)
+				if (response.FrameType != ProtocolLayerStdDLL.FrameTypes.SingleCharacter)
 				{
 					if (MBusBitConverter.Get_C_Field_Function(response.FieldC )==CFieldControl.C_FieldFunction.SND_UD && response.FieldA ==253 && response.FieldCI ==82)
 					{

@@ -5,7 +5,6 @@ using Ralvenor.Drivers.DriverMBus.Interfaces;
 
 namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
 {
-    using Ralvenor.Drivers.DriverMBus.Protocol.Rules;
 
     /// <summary>
     /// Physical layer: owns the serial driver, drops echoed bytes and gathers received chunks in
