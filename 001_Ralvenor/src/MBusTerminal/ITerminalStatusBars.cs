@@ -32,6 +32,6 @@ namespace MBusTerminal
 	public interface IUserApplicationStatus
 	{
 		bool ApplicationCanExecute();
-		void SetApplicationStatus(UserApplicationStatus state, string message);
+		void SetApplicationStatus(UserApplicationStatus state, string message = "");
 	}
 }

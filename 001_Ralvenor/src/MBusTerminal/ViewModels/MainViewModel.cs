@@ -7,29 +7,19 @@ using System.Diagnostics;
 using System.Windows.Threading;
 using System.Windows.Shell;
 
-using MBusTerminal.Helpers;
 using MBusTerminal.ViewModels;
 using Ralvenor.Std.Libraries.Providers.License;
 using Ralvenor.Std.Libraries.Providers.UpdatorMvvmLight;
 
 using Ralvenor.Library;
 using Ralvenor.Library.MVVM;
-using Ralvenor.Library.MVVM.Dialog;
-using Ralvenor.Library.MVVM.WindowMessage;
+using static Ralvenor.Library.MVVM.WindowMessage;
 using Ralvenor.Library.MVVM.Messaging;
 using Ralvenor.Drivers;
 using Ralvenor.Drivers.DriverMBus;
 using Ralvenor.Drivers.DriverMBus.Interfaces;
-using Ralvenor.Drivers.DriverMBus.Datalink.Base;
-using Ralvenor.Drivers.DriverMBus.Datalink.BaseImpl;
-using Ralvenor.Drivers.DriverMBus.Datalink.Core;
-using Ralvenor.Drivers.DriverMBus.Datalink.Application;
 using Ralvenor.Drivers.DriverMBus.Protocol.Stack;
-using Ralvenor.Drivers.DriverMBus.Protocol.Base;
-using Ralvenor.Drivers.DriverMBus.Protocol.ProtocolApl;
-using Ralvenor.Drivers.DriverMBus.Protocol.Variants;
 
-using AppStartArguments;
 
 namespace MBusTerminal.ViewModels {
 #region MainViewModel

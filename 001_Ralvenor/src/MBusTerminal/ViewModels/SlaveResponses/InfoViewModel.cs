@@ -1,6 +1,5 @@
 using Ralvenor.Drivers.DriverMBus.Interfaces;
 using Ralvenor.Library.MVVM.Messaging;
-using static Ralvenor.Drivers.DriverMBus.MBusDriverSerial;
 
 namespace MBusTerminal.ViewModels.SlaveResponses
 {
