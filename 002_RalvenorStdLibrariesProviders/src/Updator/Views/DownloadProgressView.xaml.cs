@@ -11,5 +11,10 @@ namespace Ralvenor.Std.Libraries.Providers.Updator.Views
         {
             this.InitializeComponent();
         }
+
+        private void CancelExecute(object sender, RoutedEventArgs e)
+        {
+            ((ViewModels.DownloadProgressViewModel)((FrameworkElement)sender).DataContext).CancelExecute();
+        }
     }
 }

@@ -11,5 +11,15 @@ namespace Ralvenor.Std.Libraries.Providers.Updator.Views
         {
             this.InitializeComponent();
         }
+
+        private void UpdateExecute(object sender, RoutedEventArgs e)
+        {
+            ((ViewModels.VersionCheckViewModel)((FrameworkElement)sender).DataContext).UpdateExecute();
+        }
+
+        private void CancelExecute(object sender, RoutedEventArgs e)
+        {
+            ((ViewModels.VersionCheckViewModel)((FrameworkElement)sender).DataContext).CancelExecute();
+        }
     }
 }
