@@ -124,15 +124,26 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
             // get product name from running assembly.
             AssemblyProductAttribute product = (AssemblyProductAttribute)Attribute.GetCustomAttribute(asm, typeof(AssemblyProductAttribute));
 
+            return this.ProcessUpdateInfo(product.Product, fileVersion.Version.ToString(), license.LicenseValue.Functionality.ToString(), includeCompanyName ? license.LicenseValue.Company : null);
+        }
+
+        /// <summary> Process the update info of a product version. </summary>
+        /// <param name="product"> The product name.</param>
+        /// <param name="fileVersion"> The file version.</param>
+        /// <param name="functionality"> The licensed functionality.</param>
+        /// <param name="company"> The company name; null or empty to exclude it.</param>
+        /// <returns> True if update present.</returns>
+        public bool ProcessUpdateInfo(string product, string fileVersion, string functionality, string company)
+        {
             // remove stright away in string property
-            this.updateAppSource = StringTable.GetString92() + product.Product.Replace(StringTable.GetString93(), StringTable.GetString94()).ToLower() + StringTable.GetString95();
-            if (includeCompanyName)
+            this.updateAppSource = StringTable.GetString92() + product.Replace(StringTable.GetString93(), StringTable.GetString94()).ToLower() + StringTable.GetString95();
+            if (!string.IsNullOrEmpty(company))
             {
-                this.updateAppName = string.Format(StringTable.GetString96(), product.Product, fileVersion.Version.ToString(), license.LicenseValue.Functionality, license.LicenseValue.Company).ToLower();
+                this.updateAppName = string.Format(StringTable.GetString96(), product, fileVersion, functionality, company).ToLower();
             }
             else
             {
-                this.updateAppName = string.Format(StringTable.GetString97(), product.Product, fileVersion.Version.ToString(), license.LicenseValue.Functionality).ToLower();
+                this.updateAppName = string.Format(StringTable.GetString97(), product, fileVersion, functionality).ToLower();
             }
 
             return this.ProcessUpdateInfo();
@@ -332,8 +343,16 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
         /// <returns> The compare to new version.</returns>
         public bool? CompareToNewVersion(Assembly currentAssembly)
         {
-            VersionCheckViewModel result = new VersionCheckViewModel();
             Version currentApplication = new Version(((AssemblyFileVersionAttribute)Attribute.GetCustomAttribute(currentAssembly, typeof(System.Reflection.AssemblyFileVersionAttribute))).Version);
+            return this.windowManager.ShowDialog(this.GetVersionCheck(currentApplication));
+        }
+
+        /// <summary> Gets the view model comparing a version to the new software version. </summary>
+        /// <param name="currentApplication"> The current version.</param>
+        /// <returns> The version check view model.</returns>
+        public VersionCheckViewModel GetVersionCheck(Version currentApplication)
+        {
+            VersionCheckViewModel result = new VersionCheckViewModel();
             result.CurrentVersionInfo = currentApplication.ToString();
             if (this.NewVersion != null)
             {
@@ -348,7 +367,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
 
             result.VersionCompareResult = currentApplication.CompareTo(this.NewVersion);
 
-            return this.windowManager.ShowDialog(result);
+            return result;
         }
 
         /// <summary> Cancels the updater. </summary>
