@@ -94,26 +94,26 @@ namespace Ralvenor.Library.MVVM
             if (openFolderDialog.ShowDialog() == DialogResult.OK) return openFolderDialog.SelectedPath;
             return "";
         }
-        public Results GetMessageDialog(string message, string title, Ralvenor.Library.WindowMessage.MessageButtons messageButtons, int defaultButton, Ralvenor.Library.WindowMessage.MessageImages image)
+        public Results GetMessageDialog(string message, string title, Ralvenor.Library.MVVM.WindowMessage.MessageButtons messageButtons, int defaultButton, Ralvenor.Library.MVVM.WindowMessage.MessageImages image)
         {
-            Ralvenor.Library.WindowMessage messageDlg = null;
+            Ralvenor.Library.MVVM.WindowMessage messageDlg = null;
             // If the dialog cannot be built with the main window as owner, for example when no
             // Application exists, it falls back to an ownerless dialog.
             try
             {
-                messageDlg = new Ralvenor.Library.WindowMessage(System.Windows.Application.Current.MainWindow, message, title, messageButtons, defaultButton, image);
+                messageDlg = new Ralvenor.Library.MVVM.WindowMessage(System.Windows.Application.Current.MainWindow, message, title, messageButtons, defaultButton, image);
             }
             catch
             {
-                messageDlg = new Ralvenor.Library.WindowMessage(null, message, title, messageButtons, defaultButton, image);
+                messageDlg = new Ralvenor.Library.MVVM.WindowMessage(null, message, title, messageButtons, defaultButton, image);
             }
             messageDlg.ShowDialog();
 
             // Only these four results are mapped. Any other value becomes None.
-            if (messageDlg.MessageResult == Ralvenor.Library.WindowMessage.MessageResults.Yes) return Results.Yes;
-            else if (messageDlg.MessageResult == Ralvenor.Library.WindowMessage.MessageResults.No) return Results.No;
-            else if (messageDlg.MessageResult == Ralvenor.Library.WindowMessage.MessageResults.Cancel) return Results.Cancel;
-            else if (messageDlg.MessageResult == Ralvenor.Library.WindowMessage.MessageResults.Ok) return Results.OK;
+            if (messageDlg.MessageResult == Ralvenor.Library.MVVM.WindowMessage.MessageResults.Yes) return Results.Yes;
+            else if (messageDlg.MessageResult == Ralvenor.Library.MVVM.WindowMessage.MessageResults.No) return Results.No;
+            else if (messageDlg.MessageResult == Ralvenor.Library.MVVM.WindowMessage.MessageResults.Cancel) return Results.Cancel;
+            else if (messageDlg.MessageResult == Ralvenor.Library.MVVM.WindowMessage.MessageResults.Ok) return Results.OK;
             return Results.None;
         }
         public void ShowWindowDialog(ViewModelBase viewModel)
