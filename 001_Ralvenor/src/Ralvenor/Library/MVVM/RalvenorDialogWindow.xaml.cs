@@ -9,7 +9,7 @@ namespace Ralvenor.Library.MVVM
     public partial class DialogWindow : Window
     {
         /// <summary>
-        /// Window with no content or behaviour of its own.
+        /// Window showing its DataContext, titled by its WindowTitle.
         /// </summary>
         public DialogWindow()
         {
