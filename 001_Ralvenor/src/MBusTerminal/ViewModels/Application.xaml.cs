@@ -79,11 +79,9 @@ namespace MBusTerminal.ViewModels
                     // Wait for next inbound trace data.
                     DriverBase4.TraceData traceData = DriverBase4.TraceQueue.DequeueWait();
 
-                    // Quit if trace is disabled.
+                    // Skip the item if trace is disabled.
                     if (this.settings.SetupTraceDestination == (int) Configurations.TraceDestinationEnum.None) {
-                        // Leaves the loop for good, dropping the item just dequeued. Nothing
-                        // restarts the tracer if the destination is later set back.
-                        break;
+                        continue;
                     }
 
                     // Split messages on newline.

@@ -136,8 +136,8 @@ namespace MBusTerminal.ViewModels
         private void loadDefaultConfiguration()
         {
             SetCursorWait();
-            // Shows the busy state before work leaves the UI thread; the continuation restores the
-            // cursor but never resets this status.
+            // Shows the busy state before work leaves the UI thread; Setup's settings handler
+            // resets it, or the continuation sets Error when the load failed.
             applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand, "");
             // Must be captured here on the UI thread; inside the task there is no UI
             // synchronization context, and subscribers of "SettingsMessage" get this scheduler to
@@ -172,6 +172,7 @@ namespace MBusTerminal.ViewModels
                 // Runs on the UI thread via uiSched because it replaces a bound
                 // ObservableCollection; it also runs when the task faulted, since the continuation
                 // has no condition.
+                if (t.IsFaulted) applicationStatus.SetApplicationStatus(UserApplicationStatus.Error, t.Exception.InnerException.Message);
                 initializeConfigFileCollection();
                 SetCursorDefault();
                 applicationTitle.SetApplicationTitle("", "", "default", "");
@@ -263,6 +264,7 @@ namespace MBusTerminal.ViewModels
                     loadUserConfiguration(uiSched);
                 }).ContinueWith(t =>
                 {
+                    if (t.IsFaulted) applicationStatus.SetApplicationStatus(UserApplicationStatus.Error, t.Exception.InnerException.Message);
                     initializeConfigFileCollection();
                     SetCursorDefault();
                     applicationTitle.SetApplicationTitle("", "", Path.GetFileNameWithoutExtension(settings.SetupConfigFilePathNameLoaded), "");

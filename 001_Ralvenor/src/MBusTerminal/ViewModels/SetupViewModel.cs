@@ -587,7 +587,6 @@ namespace MBusTerminal.ViewModels {
             this.RaisePropertyChangedEvent("SetupTraceFilePath");
             this.RaisePropertyChangedEvent("SetupTraceDestination");
             this.RaisePropertyChangedEvent("SetupTraceLevel");
-            this.RaisePropertyChangedEvent("SetupGeneralAppTraceLevel");
             this.RaisePropertyChangedEvent("SetupProtocolDeviceAddress");
             this.RaisePropertyChangedEvent("SetupProtocolResponseTimeout");
         }
@@ -684,7 +683,7 @@ namespace MBusTerminal.ViewModels {
             set {
                 if (this.settings.SetupTraceDestination != value) {
                     this.settings.SetupTraceDestination = value;
-                    this.RaisePropertyChangedEvent("SetupGeneralAppTraceDestination");
+                    this.RaisePropertyChangedEvent("SetupTraceDestination");
                     Messenger.Instance.Send<bool>(this.SetupTraceDestination > 1, "SettingsTraceOnOff");
                 }
             }

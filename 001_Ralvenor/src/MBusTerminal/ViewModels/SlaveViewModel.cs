@@ -734,7 +734,7 @@ namespace MBusTerminal.ViewModels
                     return; //No next
                 }
                 isSlaveSelected = value;
-                RaisePropertyChangedEvent("IsSlaveSelected");
+                RaisePropertyChangedEvent("IsSlaveSelectedSecondary");
             }
         }
     }
