@@ -230,7 +230,7 @@ namespace Ralvenor.Drivers.DriverMBus
             traceMessageLevel(1, layerName, mbusDatagram.Command.ToString(), TraceDirections.trcIn);
 
             // switch command
-            if (mbusDatagram.Command == MBusCommands.SlaveVarDataRspH12)
+            if (mbusDatagram.Command == MBusCommands.SlaveVarDataRspH12 || mbusDatagram.Command == MBusCommands.SlaveVarDataRspH4 || mbusDatagram.Command == MBusCommands.SlaveVarDataRspH0)
             {
                 driverResponseRSPUD.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
 
@@ -256,8 +256,19 @@ namespace Ralvenor.Drivers.DriverMBus
             else if (mbusDatagram.Command == MBusCommands.SlaveACKTransmission)
             {
                 driverResponseACK.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
+                // E5 is also the answer to REQ_UD1 of a slave that has no alarm
+                driverResponseALARM.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
 
                 driverResponseACK.SignalDone();
+                driverResponseALARM.SignalDone();
+            }
+            else if (mbusDatagram.Command == MBusCommands.SlaveReportErrors)
+            {
+                // an error report answers whichever request is waiting
+                driverResponseERROR.Bytes = mbusDatagram.UserData;
+                setAllResponseKind(MBusResponse.ResponseKinds.Error);
+                setAllResponseDriverException(new ApplicationException("Slave error report: " + BitConverter.ToString(mbusDatagram.UserData)));
+                signalAllResponsesDone();
             }
             else
             {
@@ -541,8 +552,7 @@ namespace Ralvenor.Drivers.DriverMBus
 
             // Only these eight rates map to a set-baud command. Any other value throws before
             // anything is sent, and in SetBaudrate the throw happens before the wait, so no wait
-            // hangs. Note that the exception text does not list 2400, even though 2400 is
-            // accepted.
+            // hangs.
             if (baudrate == 300)
             {
                 tel.Command = MBusCommands.SetBaud300;
@@ -577,7 +587,7 @@ namespace Ralvenor.Drivers.DriverMBus
             }
             else
             {
-                throw new ArgumentOutOfRangeException("baudrate", baudrate, "valid values are: 300,600,1200,4800,9600,19200,38400");
+                throw new ArgumentOutOfRangeException("baudrate", baudrate, "valid values are: 300,600,1200,2400,4800,9600,19200,38400");
             }
 
             message.LayerData = tel;
@@ -636,8 +646,7 @@ namespace Ralvenor.Drivers.DriverMBus
         }
 
         /// <summary>
-        /// This builds an error report telegram but never attaches it to the message or passes it
-        /// to the stack.
+        /// Sends an error report as a slave, with the error code as the single user-data byte.
         /// </summary>
         public void ReportError(int address, ApplicationErrorCodes errorCode)
         {
@@ -655,6 +664,10 @@ namespace Ralvenor.Drivers.DriverMBus
             traceMessageLevel(1, layerName, tel.Command.ToString(), TraceDirections.trcOut);
 
             tel.UserData[0] = (byte)errorCode;
+
+            message.LayerData = tel;
+
+            stack.TopLayer.ReceiveMessage(message);
         }
 
         /// <summary>
@@ -731,7 +744,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block.DIB.StorageNumber = 0;
 
             block.VIB = new MBusData_VIB();
-            block.VIB.VIF = "Energy_Wh_E+3";
+            block.VIB.VIF = "6"; // Energy_Wh_E+3
             block.UD_DataValue = "323400";
             tel.DataBlocks.Add(block);
 
@@ -744,7 +757,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block.DIB.StorageNumber = 0;
 
             block.VIB = new MBusData_VIB();
-            block.VIB.VIF = "Energy_Wh_E+3";
+            block.VIB.VIF = "6"; // Energy_Wh_E+3
             block.UD_DataValue = "1992233";
             tel.DataBlocks.Add(block);
 
@@ -757,7 +770,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block.DIB.StorageNumber = 0;
 
             block.VIB = new MBusData_VIB();
-            block.VIB.VIF = "Energy_Wh_E+3";
+            block.VIB.VIF = "6"; // Energy_Wh_E+3
             block.UD_DataValue = "2922233";
             tel.DataBlocks.Add(block);
 
@@ -770,7 +783,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block.DIB.StorageNumber = 0;
 
             block.VIB = new MBusData_VIB();
-            block.VIB.VIF = "Energy_Wh_E+3";
+            block.VIB.VIF = "6"; // Energy_Wh_E+3
             block.UD_DataValue = "22233";
             tel.DataBlocks.Add(block);
             

@@ -94,7 +94,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 
 			if (direction == C_FieldDirections.Calling)
 				{
-				// FCV is cleared for every calling frame. It is set only for REQ_UD2 or SND_UD to
+				// FCV is cleared for every calling frame. It is set only for REQ_UD1, REQ_UD2 or SND_UD to
 				// a non-broadcast address, since 0xFF gets no FCB tracking.
 				last_fcv_bit = C_FieldFCV.NOTSET;
 
@@ -105,7 +105,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 					}
 				else
 					{
-					if (((function == C_FieldFunction.REQ_UD2) || (function == C_FieldFunction.SND_UD)) && (A != 0xFF))
+					if (((function == C_FieldFunction.REQ_UD1) || (function == C_FieldFunction.REQ_UD2) || (function == C_FieldFunction.SND_UD)) && (A != 0xFF))
 						{
 						last_fcv_bit = C_FieldFCV.SET;
                         c |= (byte)last_fcv_bit;

@@ -43,9 +43,6 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             {
                 // Device type not found, set to reserved
                 rows = deviceTypeTable.Select("Code=255");
-                // The code is written into the shared Reserved255 row. After that, FindRecord(255)
-                // and name lookups return the last unknown code.
-                rows[0]["Code"] = code;
             }
             return rows[0];
         }

@@ -250,7 +250,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             {
                 dataValue = "";
             }
-            else if (dataType == Telegram_DIB.DataTypes.ManufacturerSpecificData)
+            else if (dataType == Telegram_DIB.DataTypes.ManufacturerSpecificData || dataType == Telegram_DIB.DataTypes.MoreManufacturerSpecificData)
             {
                 dataValue = MBusBitConverter.GetStringManuSpec(stream);
             }

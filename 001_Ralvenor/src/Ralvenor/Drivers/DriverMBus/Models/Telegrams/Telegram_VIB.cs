@@ -144,11 +144,10 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             List<byte> efList = new List<byte>();
             
             vf = (byte)stream.ReadByte();
-            // Only the exact value 0x7C is tested. A plain-text VIF written by encode arrives as
-            // 0xFC, does not match here and is read as an extension table instead.
-            if (vf == 0x7C)
+            // A plain-text VIF arrives as 0x7C or, as encode writes it, 0xFC.
+            if ((vf & 0x7F) == 0x7C)
             {
-                this.vif = vf;
+                this.vif = 0x7C;
                 // No check is made for end of stream here: ReadByte returns -1 at the end, and a
                 // short Read leaves the rest of the buffer as zeros.
                 int n = (int)stream.ReadByte();

@@ -698,15 +698,23 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
 
             // Address of the slave to send the command to
             layerData.DeviceAddress = data.DeviceAddress;
-            layerData.InfoCode = InformationCodes.SlaveVarDataRspH12;
+            // the commands share their names with the CI codes 72, 78 and 7A
+            layerData.InfoCode = (InformationCodes)Enum.Parse(typeof(InformationCodes), data.Command.ToString());
             // FunctionCode - RSP_UD
             layerData.FunctionCode = FunctionCodes.SlaveUserDataResponse;
 
             MemoryStream mem = new MemoryStream();
-            // H0 and H4 write no header, so the user data starts directly with the first DIB.
-            if (data.Command == MBusCommands.SlaveVarDataRspH0 || data.Command == MBusCommands.SlaveVarDataRspH4)
+            // H0 writes no header, so the user data starts directly with the first DIB.
+            if (data.Command == MBusCommands.SlaveVarDataRspH0)
             {
                //Do Nothing
+            }
+            else if (data.Command == MBusCommands.SlaveVarDataRspH4)
+            {
+                // the 4-byte header: access number, status, signature
+                mem.WriteByte(dh_accessNumber++);
+                mem.WriteByte((byte)data.Header.Status);
+                mem.Write(BitConverter.GetBytes((ushort)data.Header.Signature), 0, 2);
             }
             else if (data.Command == MBusCommands.SlaveVarDataRspH12)
             {
@@ -1025,10 +1033,13 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 traceMessageLevel(
                     3,
                     layerName,
-                    $"Variable data respond (12 byte header)",
+                    $"Variable data respond (4 byte header)",
                     DriverBase4.TraceDirections.trcInOut);
 
                 layerData.Command = MBusCommands.SlaveVarDataRspH4;
+                layerData.Header.AccessNumber = (byte)mem.ReadByte();
+                layerData.Header.Status = (Telegram_DH.DHStates)mem.ReadByte();
+                layerData.Header.Signature = (Telegram_DH.Signatures)((mem.ReadByte() | mem.ReadByte() << 8) & 0xFF00);
             }
             else if (infoCode == InformationCodes.SlaveVarDataRspH12)
             {
@@ -1096,9 +1107,14 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                     $"Function={DIB.FunctionType.ToString()} DataType={DIB.DataType.ToString()}",
                     DriverBase4.TraceDirections.trcInOut);
 
-                // Manufacturer specific data has no VIB, so the value reader consumes the
-                // following bytes directly.
-                if (dataBlock.DIB.DataType == Telegram_DIB.DataTypes.ManufacturerSpecificData)
+                // idle filler carries nothing
+                if (dataBlock.DIB.DataType == Telegram_DIB.DataTypes.IdleFiller)
+                {
+                    continue;
+                }
+                // Manufacturer specific data (0F, or 1F with more records to come) has no VIB, so
+                // the value reader consumes the following bytes directly.
+                if (dataBlock.DIB.DataType == Telegram_DIB.DataTypes.ManufacturerSpecificData || dataBlock.DIB.DataType == Telegram_DIB.DataTypes.MoreManufacturerSpecificData)
                 {
                     Telegram_VAL VALManSpec = new Telegram_VAL(DIB.DataType, mem);
                     dataBlock.UD_DataValue = VALManSpec.DataValue;

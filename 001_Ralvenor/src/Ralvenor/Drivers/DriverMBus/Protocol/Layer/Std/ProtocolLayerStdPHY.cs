@@ -32,20 +32,24 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             portIdent = new DriverSerialIOCDyn.DeviceIdentifier(port);
 
             // Create the interface driver
-            serialPortType = DriverSerialIOCDyn.GetPortType(portIdent.Identidfier);
-            // Only a USB port type gets the USB driver; every other type falls back to the VCP
+            serialPortType = portIdent.SerialPortType;
+            // USB and PMR1 port types get their own driver; every other type falls back to the VCP
             // driver.
             if (serialPortType == DriverSerialIOCDyn.SerialPortTypes.USB)
             {
                 this.driver = new DriverSerialIOCDynUSB(this.traceMethode);
+            }
+            else if (serialPortType == DriverSerialIOCDyn.SerialPortTypes.PMR1)
+            {
+                this.driver = new DriverSerialIOCDynPMR1(this.traceMethode);
             }
             else
             {
                 this.driver = new DriverSerialIOCDynVCP(this.traceMethode);
             }
 
-            // Set driveraccess properties
-            driver.PortName = portIdent.Identidfier;
+            // Set driveraccess properties; PortName parses the whole identifier with its prefix
+            driver.PortName = port;
             driver.BaudRate = baudrate;
             // The data bits are fixed at 8; only baud rate, parity and echo come from the caller.
             driver.DataBits = 8;
