@@ -428,12 +428,10 @@ namespace MBusTerminal.ViewModels
         /// <summary>
         /// The previous target rate becomes OldBaudrate before the text box is parsed. For example
         /// with NewBaudrate 2400 and 9600 entered, OldBaudrate becomes 2400 and NewBaudrate 9600.
-        /// Non-numeric text throws here, before any telegram is sent.
+        /// Non-numeric text is reported as an error, before any telegram is sent.
         /// </summary>
         public void MbusSetBaudrateExecute(object parameter)
         {
-            this.OldBaudrate = this.NewBaudrate;
-            this.NewBaudrate = Convert.ToInt32(this.MbusSetBaudrateBaud);
             this.excuteSetBaudrate();
         }
 
@@ -678,6 +676,7 @@ namespace MBusTerminal.ViewModels
             try
             {
                 this.mbusInterface.SlaveSynchronization(settings.MasterCommandAddressSynchronize);
+                this.applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle);
             }
             catch (Exception ex)
             {
@@ -689,7 +688,6 @@ namespace MBusTerminal.ViewModels
             }
             finally
             {
-                this.applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle);
                 this.SetCursorDefault();
             }
         }
@@ -752,6 +750,8 @@ namespace MBusTerminal.ViewModels
 
             try
             {
+                this.OldBaudrate = this.NewBaudrate;
+                this.NewBaudrate = Convert.ToInt32(this.MbusSetBaudrateBaud);
                 this.repoMBusIO.TaskSetBaudrate(this.mbusInterface, this.settings.MasterCommandAddressSetBaudrate, this.NewBaudrate, resultACKBaudrate, this.userInterfaceTaskScheduler);
             }
             catch (Exception ex)

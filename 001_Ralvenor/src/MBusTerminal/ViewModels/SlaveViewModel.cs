@@ -169,11 +169,11 @@ namespace MBusTerminal.ViewModels
                 else
                 {
                     //FabricationNumber is given
-                    VDRHeader headerVDR = VdrHeaderViewModel.VdrHeaderCollection[Convert.ToInt32(VdrHeaderViewModel.SlaveDefinitionHeaderID)];
+                    VDRHeader headerVDR = VdrHeaderViewModel.VdrHeaderCollection.Where(vdr => vdr.HeaderID == VdrHeaderViewModel.SlaveDefinitionHeaderID).First();
                     if ((headerVDR.DeviceNumber == selection.IdentificationNumber) &&
                         (headerVDR.Manufacturer == selection.ManufacturerIdentification) &&
                         (Convert.ToByte(headerVDR.Version) == selection.Generation) &&
-                        (headerVDR.DeviceType == selection.Device) &&
+                        (Telegram_DHTable.FindRecord(Convert.ToInt32(headerVDR.DeviceType))["Name"].ToString() == selection.Device) &&
                         (headerVDR.FabricationNumber == selection.FabricationNumber))
                     {
                         IsSlaveSelectedSecondary = true;
@@ -445,7 +445,7 @@ namespace MBusTerminal.ViewModels
         }
         /// <summary>
         /// Sets the wait cursor and processing status for the duration of the send. The finally
-        /// block always restores the Idle status and the default cursor.
+        /// block always restores the default cursor.
         /// </summary>
         private void executeACK()
         {
@@ -459,17 +459,16 @@ namespace MBusTerminal.ViewModels
                 // sent.
                 Convert.ToInt32(settings.SetupProtocolDeviceAddress);
                 mbusInterface.SendACK();
+                applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle, "");
             }
             catch (Exception e)
             {
-                // The pause comes before the error status, and the finally block then sets the
-                // status to Idle.
+                // The pause comes before the error status.
                 Thread.Sleep(1000);
                 applicationStatus.SetApplicationStatus(UserApplicationStatus.Error, e.Message);
             }
             finally
             {
-                applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle, "");
                 SetCursorDefault();
             }
         }

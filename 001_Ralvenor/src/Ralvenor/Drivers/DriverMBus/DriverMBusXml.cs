@@ -66,35 +66,26 @@ namespace Ralvenor.Drivers.DriverMBus
             XmlNode nodeVdBlocks = doc.CreateNode(XmlNodeType.Element, "vdblocks", default(string));
             nodeRspud.AppendChild(nodeVdBlocks);
 
-            // vdb
-            XmlNode nodeVdb = doc.CreateNode(XmlNodeType.Element, "vdb", default(string));
-            // Two vdb elements are always written, each holding empty dib, vib and val elements,
-            // whatever the response contains.
-            nodeVdBlocks.AppendChild(nodeVdb);
+            // vdb: one for each data block, with its dib, vib and val
+            foreach (MBusData_VDB vdb in rspud.DataBlocks)
+            {
+                XmlNode nodeVdb = doc.CreateNode(XmlNodeType.Element, "vdb", default(string));
+                nodeVdBlocks.AppendChild(nodeVdb);
 
-            // The nodeHeader variable is reused for the child elements; the header element is
-            // already attached at this point.
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "dib", default(string));
-            nodeVdb.AppendChild(nodeHeader);
+                // The nodeHeader variable is reused for the child elements; the header element is
+                // already attached at this point.
+                nodeHeader = doc.CreateNode(XmlNodeType.Element, "dib", default(string));
+                nodeHeader.InnerText = vdb.DIB.DataType.ToString();
+                nodeVdb.AppendChild(nodeHeader);
 
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "vib", default(string));
-            nodeVdb.AppendChild(nodeHeader);
+                nodeHeader = doc.CreateNode(XmlNodeType.Element, "vib", default(string));
+                nodeHeader.InnerText = vdb.VIB == null ? "" : vdb.VIB.VIF;
+                nodeVdb.AppendChild(nodeHeader);
 
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "val", default(string));
-            nodeVdb.AppendChild(nodeHeader);
-
-            // vdb
-            nodeVdb = doc.CreateNode(XmlNodeType.Element, "vdb", default(string));
-            nodeVdBlocks.AppendChild(nodeVdb);
-
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "dib", default(string));
-            nodeVdb.AppendChild(nodeHeader);
-
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "vib", default(string));
-            nodeVdb.AppendChild(nodeHeader);
-
-            nodeHeader = doc.CreateNode(XmlNodeType.Element, "val", default(string));
-            nodeVdb.AppendChild(nodeHeader);
+                nodeHeader = doc.CreateNode(XmlNodeType.Element, "val", default(string));
+                nodeHeader.InnerText = vdb.UD_DataValue;
+                nodeVdb.AppendChild(nodeHeader);
+            }
 
             using (var stringWriter = new System.IO.StringWriter())
             using (var xmlWriter = new XmlTextWriter(stringWriter))
