@@ -638,6 +638,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             // to generate M-Bus Layer/Application commands.
             LayerDataAPP layerData = new LayerDataAPP();
             msgOutgoing.LayerData = layerData;
+            layerData.DeviceAddress = data.DeviceAddress;
             layerData.InfoCode = InformationCodes.SlaveReportErrors;
             // FunctionCode - RSP_UD
             layerData.FunctionCode = FunctionCodes.SlaveUserDataResponse;
@@ -669,6 +670,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             // to generate M-Bus Layer/Application commands.
             LayerDataAPP layerData = new LayerDataAPP();
             msgOutgoing.LayerData = layerData;
+            layerData.DeviceAddress = data.DeviceAddress;
             layerData.InfoCode = InformationCodes.SlaveReportAlarms;
             // FunctionCode - RSP_UD
             layerData.FunctionCode = FunctionCodes.SlaveUserDataResponse;
