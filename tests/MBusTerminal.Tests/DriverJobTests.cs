@@ -64,6 +64,15 @@ namespace MBusTerminal.Tests
         }
 
         [Fact]
+        public void PortListWithoutD2XXLibraryHoldsOnlyComPorts()
+        {
+            // the D2XX library loads through kernel32, which is not there: no FTDI entry, no throw
+            Assert.False(DriverFTD2XXDynWrapper.TryLoadLibrary());
+            DriverSerialIOCDyn.ReloadDeviceInfoList();
+            Assert.All(DriverSerialIOCDyn.DeviceInfoList, d => Assert.StartsWith("C.", d.SerialNumberWithPrefix));
+        }
+
+        [Fact]
         public void TraceReachesQueueOnlyBelowDriverTraceLevel()
         {
             using (StackRun run = new StackRun())

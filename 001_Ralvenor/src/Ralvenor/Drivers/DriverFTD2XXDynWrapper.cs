@@ -12,15 +12,11 @@ namespace Ralvenor.Drivers
     /// </summary>
     public static class DriverFTD2XXDynWrapper
     {
-        public class FTDeviceInfoListItem
+        /// <summary>
+        /// An entry of the D2XX device list, with the fields of the driver's own list entry.
+        /// </summary>
+        public class FTDeviceInfoListItem : DriverFTD2XXDyn.DeviceInfoListItem
         {
-            public DriverFTD2XXDyn.DeviceInofListItemFlags Flags;
-            public uint DeviceType;
-            public uint ID;
-            public uint LocId;
-            public string SerialNumber;
-            public string Description;
-            public IntPtr Handle;
         }
 
         private const string libraryName = "ftd2xx.dll";
