@@ -20,8 +20,11 @@ namespace MBusTerminal
             copyDefaultDataFiles();
             RalvenorSplasher.CreateInstance(new Uri("pack://application:,,,/MBusTerminal;component/Resources/splash.png"));
 
+            // The main window comes first, so that it is the application's main window and not the
+            // licence notice that the view model may show.
+            MainWindow window = new MainWindow();
             MainViewModel viewModel = new MainViewModel();
-            MainWindow window = new MainWindow { DataContext = viewModel };
+            window.DataContext = viewModel;
             viewModel.RequestClose += (sender, args) => window.Close();
             window.Closed += (sender, args) => viewModel.Close();
             window.Show();
