@@ -37,6 +37,8 @@ namespace MBusTerminal.Models
             this[index].ItemEndEdit -= itemEndEdit;
             base.RemoveItem(index);
             HasChanges = true;
+            // A new row that the grid cancels is removed again; no later edit may add it.
+            HasNewData = false;
         }
 
         private void itemEndEdit(IEditableObject sender)

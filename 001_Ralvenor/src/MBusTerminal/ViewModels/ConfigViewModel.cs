@@ -359,7 +359,8 @@ namespace MBusTerminal.ViewModels
             {
                 if (defaultConfigPathCommand == null)
                 {
-                    defaultConfigPathCommand = new RelayCommand(DefaultConfigPathExecute, DefaultConfigPathCanExecute);
+                    // The list is refreshed here, not in DefaultConfigPathExecute, which the listing itself calls.
+                    defaultConfigPathCommand = new RelayCommand(p => { DefaultConfigPathExecute(p); initializeConfigFileCollection(); }, DefaultConfigPathCanExecute);
                 }
 
                 return defaultConfigPathCommand;

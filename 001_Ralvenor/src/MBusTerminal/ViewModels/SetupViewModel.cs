@@ -87,6 +87,8 @@ namespace MBusTerminal.ViewModels {
                 (t) => {
                     this.initializeCommPortCollection(reload: true);
                     this.setupDefaultValues();
+                    Messenger.Instance.Send<bool>(this.SetupTraceDestination > 1, "SettingsTraceOnOff");
+                    Ralvenor.Drivers.DriverBase4.DriverTraceLevel = this.SetupTraceLevel + 1;
                     this.initializeApplicationTitle();
                     Thread.Sleep(1000);
                     this.applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle, string.Empty);
@@ -145,6 +147,8 @@ namespace MBusTerminal.ViewModels {
         #region port collection
 
         private void initializeCommPortCollection(bool reload) {
+            // The port ComboBox writes null back when its list is replaced; the chosen port stays.
+            string port = this.SetupCommPort;
             if (this.CommPortCollection != null) {
                 this.CommPortCollection.Clear();
             }
@@ -157,6 +161,7 @@ namespace MBusTerminal.ViewModels {
                     this.CommPortCollection.Add(device_info);
                 }
             }
+            this.SetupCommPort = port;
             if (string.IsNullOrEmpty(this.SetupCommParity)) {
                 this.SetupCommParity = "EVEN";
             }
