@@ -161,19 +161,23 @@ namespace MBusTerminal.Tests
         }
 
         [Fact]
-        public void RequestUserData1SendsFcvAndTakesAlarmOrE5()
+        public void RequestUserData1AlternatesFcbAndTakesAlarmOrE5()
         {
             using (StackRun run = new StackRun())
             {
                 string frame;
+                var init = run.Request(d => d.SlaveInitialization(5), out frame);
+                run.Feed("E5");
+                Assert.True(init.Wait(2000));
                 var task = run.Request(d => d.RequestUserData1(5), out frame);
-                Assert.Equal("10 5A 05 5F 16", frame);
+                Assert.Equal("10 7A 05 7F 16", frame);
                 run.Feed(StackRun.LongFrame("08 05 71 03"));
                 Assert.True(task.Wait(2000));
                 Assert.Equal(MBusResponse.ResponseKinds.NormalResponse, task.Result.ResponseKind);
                 Assert.Equal(3, task.Result.Alarm);
 
                 task = run.Request(d => d.RequestUserData1(5), out frame);
+                Assert.Equal("10 5A 05 5F 16", frame);
                 run.Feed("E5");
                 Assert.True(task.Wait(2000));
                 Assert.Equal(MBusResponse.ResponseKinds.NormalResponse, task.Result.ResponseKind);

@@ -25,7 +25,12 @@ namespace Ralvenor.Library
 		public string NewVersionInfo
 		{
 			get { return labelVersion.Text; }
-			set { labelVersion.Text = value; }
+			set
+			{
+				labelVersion.Text = value;
+				// The label wraps its text and is made as high as the wrapped lines.
+				labelVersion.Height = TextRenderer.MeasureText(value, labelVersion.Font, new System.Drawing.Size(ClientSize.Width, 0), TextFormatFlags.WordBreak).Height + labelVersion.Font.Height / 2;
+			}
 		}
 
 		public string NewChangeInfo

@@ -5,7 +5,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 	{
 	/// <summary>
 	/// Builds C fields and keeps per-address FCB, ACD and DFC bits. There is one byte for each of
-	/// the 256 addresses: bit 0x01 is the SND_UD FCB, 0x02 the REQ_UD2 FCB, 0x10 ACD, 0x20 DFC.
+	/// the 256 addresses: bit 0x01 is the SND_UD FCB, 0x02 the REQ_UD1 and REQ_UD2 FCB, 0x10 ACD, 0x20 DFC.
 	/// </summary>
 	public class CFieldControl
 		{
@@ -141,13 +141,13 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 					{
 					setBitsFCB(A);
 					// After SND_NKE both FCBs of the address and of 0xFD are set to 1, so the next
-					// REQ_UD2 or SND_UD sends FCB set.
+					// REQ_UD1, REQ_UD2 or SND_UD sends FCB set.
 					setBitsFCB(0xFD);
                     }
 
 				// Toggles only when the last frame actually carried FCV, so frames without FCV
 				// leave the bit as is.
-				if ((last_function == C_FieldFunction.REQ_UD2) && (last_fcv_bit == C_FieldFCV.SET))
+				if (((last_function == C_FieldFunction.REQ_UD1) || (last_function == C_FieldFunction.REQ_UD2)) && (last_fcv_bit == C_FieldFCV.SET))
 					{
 					toggleBitFCB(A, BIT_REQ);
                     }
@@ -186,7 +186,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 
 		private C_FieldFCB getFCB(byte A, C_FieldFunction function)
 			{
-			if (function == C_FieldFunction.REQ_UD2)
+			if ((function == C_FieldFunction.REQ_UD1) || (function == C_FieldFunction.REQ_UD2))
 				{
 				if ((bit_array[A] & BIT_REQ) == BIT_REQ)
 					{
