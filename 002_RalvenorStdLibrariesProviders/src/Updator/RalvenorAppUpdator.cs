@@ -424,7 +424,15 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                 this.windowManager.ShowWindow(downloadProgress);
 
                 // this call waits until the file is downloaded
-                await downloadProgress.StartDownloadAsync(this.UpdateUri, this.updateAppTarget);
+                try
+                {
+                    await downloadProgress.StartDownloadAsync(this.UpdateUri, this.updateAppTarget);
+                }
+                finally
+                {
+                    // ended, cancelled or failed: a later call may download again
+                    this.isCancelled = false;
+                }
 
                 if (!downloadProgress.IsCancelled)
                 {
