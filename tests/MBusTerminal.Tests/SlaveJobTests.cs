@@ -91,7 +91,8 @@ namespace MBusTerminal.Tests
         {
             using (StackRun run = new StackRun())
             {
-                run.Driver.MBusRequestHandler += (s, e) => run.Driver.ReportError(e.Request.Data.DeviceAddress, ApplicationErrorCodes.UnimplementedCIField);
+                ApplicationErrorCodes code = ApplicationErrorCodes.UnimplementedCIField;
+                run.Driver.MBusRequestHandler += (s, e) => run.Driver.ReportError(e.Request.Data.DeviceAddress, code);
                 run.Feed("10 5B 05 60 16");
                 string frame = run.SentFrame();
                 Assert.Equal("68 04 04 68 08 05 70 01 7E 16", frame);
@@ -102,6 +103,10 @@ namespace MBusTerminal.Tests
                 Assert.True(task.Wait(2000));
                 Assert.Equal(MBusResponse.ResponseKinds.Error, task.Result.ResponseKind);
                 Assert.Contains("01", task.Result.DriverException.Message);
+
+                code = ApplicationErrorCodes.ApplicationToBusyForReadoutRequest;
+                run.Feed("10 5B 05 60 16");
+                Assert.Equal("68 04 04 68 08 05 70 08 85 16", run.SentFrame());
             }
         }
     }

@@ -41,6 +41,12 @@ namespace MBusTerminal.Tests
             Assert.Equal("2024-05-17", MBusBitConverter.ToDate_G_String(date));
             Assert.True(MBusBitConverter.TryParseTime_J("13:45:30", out hour, out minute, out second));
             Assert.Equal("13:45:30", MBusBitConverter.ToTime_J_String(MBusBitConverter.ToTime_J(hour, minute, second)));
+
+            // date and time I (48 bit) with a negative daylight-saving deviation
+            text = "2024-05-17 13:45:30 [S-1,V,L]";
+            int deviation;
+            Assert.True(MBusBitConverter.TryParseDateTime_I(text, out year, out month, out day, out hour, out minute, out second, out valid, out summer, out deviation, out leap));
+            Assert.Equal(text, MBusBitConverter.ToDateTime_I_String(MBusBitConverter.ToDateTime_I(year, month, day, hour, minute, second, valid, summer, deviation)));
         }
 
         [Fact]
@@ -51,6 +57,27 @@ namespace MBusTerminal.Tests
             Assert.Equal("Reserved255", Telegram_DHTable.GetName(Telegram_DHTable.FindRecord(0x25)));
             Assert.Equal("Reserved255", Telegram_DHTable.GetName(Telegram_DHTable.FindRecord(0x30)));
             Assert.Equal(255, Telegram_DHTable.GetCode(Telegram_DHTable.FindRecord("Reserved255")));
+        }
+
+        [Fact]
+        public void VifTableFindsTheExtensionMarkersByTheirCode()
+        {
+            Assert.Equal("Energy_Wh_E+0", Telegram_VIBTable.GetName(Telegram_VIBTable.FindRecord(0x83, Telegram_VIBTable.TableTypes.Primary)));
+            Assert.Equal("Use_Alternate_Extension", Telegram_VIBTable.GetName(Telegram_VIBTable.FindRecord(0xFB, Telegram_VIBTable.TableTypes.Primary)));
+            Assert.Equal("Use_Main_Extension", Telegram_VIBTable.GetName(Telegram_VIBTable.FindRecord(0xFD, Telegram_VIBTable.TableTypes.Primary)));
+        }
+
+        [Fact]
+        public void DifAndDifeDecodeWhatTheirEncodersWrite()
+        {
+            Assert.Equal(0x84, new DriverMBusTelegramDIF(new MemoryStream(new byte[] { 0x84 })).DIF);
+            // storage 4 (its lowest bit goes to the DIF) and tariff 1
+            byte[] bytes = new DriverMBusTelegramDIFE(4, 1, 0).DIFE;
+            Assert.Equal(new byte[] { 0x12 }, bytes);
+            DriverMBusTelegramDIFE dife = new DriverMBusTelegramDIFE(new MemoryStream(bytes));
+            Assert.Equal(bytes, dife.DIFE);
+            Assert.Equal(4UL, dife.StorageNumber);
+            Assert.Equal(1U, dife.Tariff);
         }
 
         [Fact]

@@ -82,7 +82,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
                     t64 |= i64;
                 }
 
-                i64 = daylightSavingDeviation;
+                i64 = Math.Abs(daylightSavingDeviation);
                 t64 |= (i64 << 46);
             }
 
@@ -1039,7 +1039,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
                         resultPointer++;
                     }
                 }
-                if (charAct > 64 && charAct < 71) //A..F (Byte: 65..70)
+                else if (charAct > 64 && charAct < 71) //A..F (Byte: 65..70)
                 {
                     if (i % 2 == 0)
                     {
@@ -1060,10 +1060,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
                 }
                 else
                 {
-                    if (bcdString.Length > bcdSize)
-                    {
-                        throw new ApplicationException(string.Format("BCD{0} value has invalid chars", bcdSize));
-                    }
+                    throw new ApplicationException(string.Format("BCD{0} value has invalid chars", bcdSize));
                 }
             }
 

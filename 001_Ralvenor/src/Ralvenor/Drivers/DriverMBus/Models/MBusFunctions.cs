@@ -77,6 +77,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models {
         UnimplementedCIField,    // Application error
         BufferToLong,      // Application error
         ToMansRecords,
+        PrematureEndOfRecord,      // Application error
         MoreThan10DIFEs,      // Application error
         MoreThan10VIFEs,      // Application error
         Reserved7,      // Reserved

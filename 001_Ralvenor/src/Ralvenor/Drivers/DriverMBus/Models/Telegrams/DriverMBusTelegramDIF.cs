@@ -99,7 +99,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
 
         private void decode(MemoryStream stream)
         {
-            byte dif = (byte)stream.ReadByte();
+            dif = (byte)stream.ReadByte();
 
             if ((dif & (byte)Masks.Data) != (byte)Masks.Data)
             {

@@ -65,14 +65,15 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
         private byte[] encode()
         {
             List<byte> dife = new List<byte>();
-            ulong sn = storageNumber;
+            // The lowest storage bit is carried by the DIF, so the DIFEs start with bit 1.
+            ulong sn = storageNumber >> 1;
             // Tariff and unit are shifted in advance so their lowest bits line up with the masks
             // 0x30 and 0x40.
             uint t = (tariff << 4);
             uint du = (deviceUnit << 6);
             byte difeByte = 0x00;
 
-            // All zero values produce no bytes at all. Example: storage 2, tariff 1 gives one byte
+            // All zero values produce no bytes at all. Example: storage 4, tariff 1 gives one byte
             // 0x12.
             while (sn > 0 || t > 0 || du > 0)
             {
@@ -107,10 +108,12 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
 
             int c = 0;
             byte b = 0x00;
+            List<byte> bytes = new List<byte>();
 
             do
             {
                 b = (byte)stream.ReadByte();
+                bytes.Add(b);
                 storageNumber |= ((ulong)(b & (uint)Masks.StorageNumber)) << (4 * c);
                 tariff |= ((uint)(b & (uint)Masks.Tariff)) << (2 * c);
                 deviceUnit |= ((uint)(b & (uint)Masks.DeviceUnit)) << (1 * c);
@@ -123,6 +126,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
                 }
             }
             while ((b & (byte)Masks.ExtensionBit) == (byte)Masks.ExtensionBit);
+            dife = bytes.ToArray();
 
             // The shifts undo the DIF bit offset and the in-place mask positions. Example: byte
             // 0x12 gives storage 4, tariff 1.

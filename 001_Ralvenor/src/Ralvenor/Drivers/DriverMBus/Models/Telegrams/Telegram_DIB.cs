@@ -187,7 +187,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             if (dif.Extension)
             {
                 // If an extension is needed, build dife and add this bytes after dif
-                DriverMBusTelegramDIFE dife = new DriverMBusTelegramDIFE(storageNumber >> 1, tariff, deviceUnit);
+                DriverMBusTelegramDIFE dife = new DriverMBusTelegramDIFE(storageNumber, tariff, deviceUnit);
                 DIBBytes.AddRange(dife.DIFE);
             }
 

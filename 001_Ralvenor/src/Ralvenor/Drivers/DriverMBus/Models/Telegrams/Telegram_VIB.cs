@@ -148,9 +148,9 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             if ((vf & 0x7F) == 0x7C)
             {
                 this.vif = 0x7C;
-                // No check is made for end of stream here: ReadByte returns -1 at the end, and a
-                // short Read leaves the rest of the buffer as zeros.
-                int n = (int)stream.ReadByte();
+                // The length byte must be there; a short Read leaves the rest of the buffer as
+                // zeros.
+                int n = readVIFE(stream);
                 byte[] ascii = new byte[n];
                 stream.Read(ascii, 0, n);
                 int i = 0;

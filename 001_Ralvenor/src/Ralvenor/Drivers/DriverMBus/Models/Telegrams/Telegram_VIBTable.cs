@@ -78,17 +78,19 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
         }
 
         /// <summary>
-        /// Finds a row by code and table type. Only the low seven bits of the code take part, so a
-        /// code with the top bit set finds the same row as the code without it. For example, 131
-        /// (binary 1000 0011) is looked up as 3, which under Primary is Energy_Wh_E+0. Throws
-        /// ApplicationException when nothing matches, and never returns null.
+        /// Finds a row by code and table type. A code with the top bit set finds the same row as
+        /// the code without it. For example, 131 (binary 1000 0011) is looked up as 3, which under
+        /// Primary is Energy_Wh_E+0. Rows stored with the top bit (the extension markers 251 and
+        /// 253) are found by their whole code. Throws ApplicationException when nothing matches,
+        /// and never returns null.
         /// </summary>
         public static DataRow FindRecord(int code, Telegram_VIBTable.TableTypes tableType)
         {
             DataTable vifTable = Telegram_VIBTable.GetVifTable();
-            // The mask keeps the value in 0..127, whatever the caller passes. The table type is
-            // written as its int value because the column holds ints, not enum names.
-            string filterExpression = string.Format("Code={0} and TableType={1}", code & 127, (int)tableType);
+            // The masked value is in 0..127, whatever the caller passes; the whole code finds the
+            // rows stored above 127. The table type is written as its int value because the
+            // column holds ints, not enum names.
+            string filterExpression = string.Format("(Code={0} or Code={2}) and TableType={1}", code & 127, (int)tableType, code);
             DataRow[] dataRowArray = vifTable.Select(filterExpression);
             if (dataRowArray.Length == 0)
                 throw new ApplicationException(string.Format("Error VIB code '{0}' with table type '{1}' not found in internal VIFTable", code, tableType.ToString()));
@@ -111,7 +113,8 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
 
         /// <summary>
         /// Returns the stored code, which is the value seen after masking, not the raw byte from
-        /// the readout. A null cell makes Convert.ToInt32 throw InvalidCastException.
+        /// the readout, except for the rows stored above 127. A null cell makes Convert.ToInt32
+        /// throw InvalidCastException.
         /// </summary>
         public static int GetCode(DataRow row)
         {
@@ -382,13 +385,10 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             dataTable.Rows.Add((object)"FabricationNumber", (object)1, (object)120, (object)0, (object)"", (object)"Fabrication number");
             dataTable.Rows.Add((object)"Identification", (object)1, (object)121, (object)0, (object)"", (object)"Identification");
             dataTable.Rows.Add((object)"Address", (object)1, (object)122, (object)0, (object)"", (object)"Address");
-            // This row stores its code above 127, while FindRecord masks every code it searches
-            // with to seven bits. It can therefore be found by name but not through the code
-            // lookup as stored.
+            // This row stores its code above 127, so the code lookup finds it by the whole byte.
             dataTable.Rows.Add((object)"Use_Alternate_Extension", (object)1, (object)251, (object)0, (object)"", (object)"First VIF extension table");
             dataTable.Rows.Add((object)"Use_Plaintext", (object)1, (object)124, (object)0, (object)"", (object)"VIF in following string (first byte is length)");
-            // Stored above 127 like Use_Alternate_Extension, with the same consequence for code
-            // lookup.
+            // Stored above 127 like Use_Alternate_Extension.
             dataTable.Rows.Add((object)"Use_Main_Extension", (object)1, (object)253, (object)0, (object)"", (object)"Second VIF extension table");
             dataTable.Rows.Add((object)"Any_VIF", (object)1, (object)126, (object)0, (object)"", (object)"Used for readout selection of all VIF's");
             dataTable.Rows.Add((object)"Man_Specific", (object)1, (object)127, (object)0, (object)"", (object)"VIFE's and data of this block are manufacturer specific");
