@@ -72,6 +72,19 @@ namespace MBusTerminal.Tests
         }
 
         [Fact]
+        public void SelectionRowAddedAndCancelledLeavesNoNewData()
+        {
+            var collection = new SLSELDataCollectionEditable { SLSELData.CreateVDRHeader("1", "12345678", "TST", "1", "0", false, "0") };
+            var row = new SLSELData();
+            collection.Add(row);
+            // the selection view model marks an added row as new until its first edit ends
+            collection.HasNewData = true;
+            // the grid cancels the new row
+            collection.Remove(row);
+            Assert.False(collection.HasNewData);
+        }
+
+        [Fact]
         public void HeaderRepositoryLoadsShippedFileAndSavedFileLoadsBackEqual()
         {
             var repository = new VDRHeaderDefinitionRepository(shipped("slave_header_data.xml"));

@@ -175,7 +175,7 @@ namespace MBusTerminal.ViewModels
                 if (t.IsFaulted) applicationStatus.SetApplicationStatus(UserApplicationStatus.Error, t.Exception.InnerException.Message);
                 initializeConfigFileCollection();
                 SetCursorDefault();
-                applicationTitle.SetApplicationTitle("", "", "default", "");
+                if (!t.IsFaulted) applicationTitle.SetApplicationTitle("", "", "default", "");
             }, uiSched);
         }
 
@@ -205,7 +205,7 @@ namespace MBusTerminal.ViewModels
         {
             // Loading needs a chosen file; an existing but missing path is reported by
             // loadUserConfigurationTask.
-            return (applicationStatus.ApplicationCanExecute() && (SetupConfigFileName != null));
+            return (applicationStatus.ApplicationCanExecute() && !string.IsNullOrEmpty(SetupConfigFileName));
         }
 
         private void tryLoadUserConfiguration()

@@ -699,7 +699,7 @@ namespace MBusTerminal.ViewModels
         /// </summary>
         private void executeInitSlave()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
             
@@ -717,7 +717,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeApplicationReset(String resetCode)
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
 
@@ -744,7 +744,7 @@ namespace MBusTerminal.ViewModels
 
         private void excuteSetBaudrate()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
 
@@ -867,7 +867,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeRequestClassData1()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
             try
@@ -929,7 +929,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeRequestClassData2()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
             try
@@ -990,7 +990,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeSelectSlaveNoData()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
 
@@ -1010,7 +1010,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeSelectSlaveWithData()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
             try
@@ -1068,7 +1068,7 @@ namespace MBusTerminal.ViewModels
 
         private void executeSendData()
         {
-            this.ResponseViewModel = infoViewModel;
+            this.setResponseViewModel(infoViewModel);
             this.SetCursorWait();
             this.applicationStatus.SetApplicationStatus(UserApplicationStatus.ProcessingCommand);
 

@@ -752,8 +752,8 @@ namespace MBusTerminal.ViewModels {
             }
             set {
                 if (this.settings.SetupSlaveSelectionDataFile != value) {
-                    this.settings.SetupSlaveSelectionDataFile = value;
                     this.checkFile(value);
+                    this.settings.SetupSlaveSelectionDataFile = value;
                     this.RaisePropertyChangedEvent("SetupSlaveSelectionDataFile");
                     Messenger.Instance.Send("SSDF", "DataFileChanged");
                 }
@@ -766,8 +766,8 @@ namespace MBusTerminal.ViewModels {
             }
             set {
                 if (this.settings.SetupMasterSendDataFile != value) {
-                    this.settings.SetupMasterSendDataFile = value;
                     this.checkFile(value);
+                    this.settings.SetupMasterSendDataFile = value;
                     this.RaisePropertyChangedEvent("SetupMasterSendDataFile");
                     Messenger.Instance.Send("MSDF", "DataFileChanged");
                 }
@@ -780,8 +780,8 @@ namespace MBusTerminal.ViewModels {
             }
             set {
                 if (this.settings.SetupSlaveResponseHeaderFile != value) {
-                    this.settings.SetupSlaveResponseHeaderFile = value;
                     this.checkFile(value);
+                    this.settings.SetupSlaveResponseHeaderFile = value;
                     this.RaisePropertyChangedEvent("SetupSlaveResponseHeaderFile");
                     Messenger.Instance.Send("SHDF", "DataFileChanged");
                 }
@@ -794,8 +794,8 @@ namespace MBusTerminal.ViewModels {
             }
             set {
                 if (this.settings.SetupSlaveResponseReadoutFile != value) {
-                    this.settings.SetupSlaveResponseReadoutFile = value;
                     this.checkFile(value);
+                    this.settings.SetupSlaveResponseReadoutFile = value;
                     this.RaisePropertyChangedEvent("SetupSlaveResponseReadoutFile");
                     Messenger.Instance.Send("SRDF", "DataFileChanged");
                 }

@@ -216,9 +216,9 @@ namespace MBusTerminal.ViewModels
             {
                 mbusInterface.SendACK();
                 this.appResetViewModel.SlaveAddress = data.DeviceAddress.ToString();
-                // The first user data byte is taken as the reset code. If it is not a defined
-                // ApplicationResetCodes value, GetName returns null.
-                this.appResetViewModel.ResetCode = Enum.GetName(typeof(ApplicationResetCodes), data.UserData[0]);
+                // The first user data byte is taken as the reset code; a reset without one resets
+                // all. If it is not a defined ApplicationResetCodes value, GetName returns null.
+                this.appResetViewModel.ResetCode = Enum.GetName(typeof(ApplicationResetCodes), data.UserData.Length > 0 ? data.UserData[0] : (byte)ApplicationResetCodes.All);
 
                 this.RequestViewModel = appResetViewModel;
             }

@@ -57,13 +57,10 @@ namespace MBusTerminal.ViewModels
 
         public void SetApplicationStatus(UserApplicationStatus state, string message)
         {
-            // Only Error and Idle make ApplicationCanExecute true, so only these need WPF to query
-            // CanExecute again. The query runs later on the dispatcher, after TerminalState below
-            // is set.
-            if (state == UserApplicationStatus.Error || state == UserApplicationStatus.Idle)
-            {
-                CommandManager.InvalidateRequerySuggested();
-            }
+            // Entering a processing state disables the commands just as Error and Idle enable
+            // them, so WPF queries CanExecute again for every state. The query runs later on the
+            // dispatcher, after TerminalState below is set.
+            CommandManager.InvalidateRequerySuggested();
 
             // The red background needs both Error and a non-empty message. Every other case resets
             // it to transparent, so an earlier red does not stay.

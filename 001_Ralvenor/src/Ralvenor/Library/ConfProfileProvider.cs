@@ -172,7 +172,7 @@ namespace Ralvenor.Library
 					catch (Exception)
 					{
 						// if not found in ini-file, set default value...
-						confFileDictionary.Add(setting.Name, setting.DefaultValue.ToString());
+						confFileDictionary.Add(setting.Name, setting.DefaultValue?.ToString());
 						try
 						{
 							// if found in ini-file

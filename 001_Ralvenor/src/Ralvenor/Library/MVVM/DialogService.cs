@@ -40,8 +40,9 @@ namespace Ralvenor.Library.MVVM
             dlg.PageSettings.Margins.Top = pageSettings.Margins.Top;
             dlg.PageSettings.Margins.Left = pageSettings.Margins.Left;
             dlg.PageSettings.Margins.Right = pageSettings.Margins.Right;
-            // Only the paper kind is carried over, not the PaperSize object itself.
-            dlg.PageSettings.PaperSize.RawKind = (int)pageSettings.PaperSize.RawKind;
+            // The paper size is set as a whole: while none is set, the getter returns a new
+            // object on every read, so a kind set on it would be lost.
+            dlg.PageSettings.PaperSize = pageSettings.PaperSize;
             dlg.PageSettings.Landscape = pageSettings.Landscape;
 
             if (dlg.ShowDialog() == DialogResult.OK)
@@ -53,7 +54,7 @@ namespace Ralvenor.Library.MVVM
                 ret.Margins.Top = dlg.PageSettings.Margins.Top;
                 ret.Margins.Left = dlg.PageSettings.Margins.Left;
                 ret.Margins.Right = dlg.PageSettings.Margins.Right;
-                ret.PaperSize.RawKind = (int)dlg.PageSettings.PaperSize.RawKind;
+                ret.PaperSize = dlg.PageSettings.PaperSize;
                 ret.Landscape = dlg.PageSettings.Landscape;
             }
             return ret;

@@ -13,6 +13,8 @@ namespace Ralvenor.Library.MVVM
         private void TransparentTextBox_Loaded(object sender, RoutedEventArgs e)
         {
             // Subscribing in Loaded means text set before loading is not pushed to the source.
+            // Loaded comes again after each unload, so the handler is first removed.
+            this.TextChanged -= new TextChangedEventHandler(TransparentTextBox_TextChanged);
             this.TextChanged += new TextChangedEventHandler(TransparentTextBox_TextChanged);
         }
 
