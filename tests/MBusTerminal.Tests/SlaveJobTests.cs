@@ -19,9 +19,20 @@ namespace MBusTerminal.Tests
             using (StackRun run = new StackRun())
             {
                 MBusData reset = null;
+                MBusDataSLSEL selection = null;
                 run.Driver.MBusRequestHandler += (s, e) =>
                 {
-                    if (e.Request.Data.Command == MBusCommands.ApplicationReset)
+                    if (e.Request.Data.Command == MBusCommands.SynchronizeAction)
+                    {
+                        // a failing subscriber must not stop the driver's message loop
+                        throw new System.InvalidOperationException("subscriber fault");
+                    }
+                    else if (e.Request.Data.Command == MBusCommands.SelectionOfSlaves)
+                    {
+                        selection = e.Request.Data as MBusDataSLSEL;
+                        run.Driver.SendACK();
+                    }
+                    else if (e.Request.Data.Command == MBusCommands.ApplicationReset)
                     {
                         reset = e.Request.Data;
                         run.Driver.SendACK();
@@ -31,6 +42,7 @@ namespace MBusTerminal.Tests
                         run.Driver.ReportAlarm(e.Request.Data.DeviceAddress, 3);
                     }
                 };
+                run.Feed("68 03 03 68 53 05 5C B4 16");
                 run.Feed("68 04 04 68 53 05 50 90 38 16");
                 Assert.Equal("E5", run.SentFrame());
                 Assert.Equal(5, reset.DeviceAddress);
@@ -38,6 +50,10 @@ namespace MBusTerminal.Tests
 
                 run.Feed("10 5A 05 5F 16");
                 Assert.Equal("68 04 04 68 08 05 71 03 81 16", run.SentFrame());
+
+                run.Feed("68 0B 0B 68 73 FD 52 78 56 34 12 2D 2C 01 07 37 16");
+                Assert.Equal("E5", run.SentFrame());
+                Assert.Equal("12345678", selection.IdentificationNumber);
             }
         }
 

@@ -102,6 +102,8 @@ namespace Ralvenor.Drivers
             Thread.Sleep(100);
             if (this.receiveDataEvent != null)
                 this.receiveDataEvent.Close();
+            // a second Close must not Set the disposed event before the handle is closed
+            this.receiveDataEvent = null;
             this.receivedHandler = null;
             this.receiveTask = null;
             // With throwException false, a failing close is swallowed, but the finally still marks
@@ -306,8 +308,10 @@ namespace Ralvenor.Drivers
                         {
                             eArgs.ErrorMessage = ex.Message;
                         }
-                        if (receivedHandler != null)
-                            receivedHandler(this, eArgs);
+                        // read once: Close on another thread may clear it between check and call
+                        FTD2XXDataReceiveEventHandler receiver = receivedHandler;
+                        if (receiver != null)
+                            receiver(this, eArgs);
                     }
                     catch (ThreadAbortException)
                     {

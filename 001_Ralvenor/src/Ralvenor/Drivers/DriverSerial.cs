@@ -789,13 +789,14 @@ namespace Ralvenor.Drivers
         SerialPort driver;
 
         /// <summary>
-        /// Each call adds the handler and another DataReceived subscription. Calling it twice
-        /// delivers every chunk twice.
+        /// Each call adds the handler; the DataReceived subscription is made only once, so every
+        /// chunk is read once and handed to every handler.
         /// </summary>
         public override void SetDataReceivedHandler(DriverCommInterfaceDataReceivedHandler handler)
         {
 
             this.dataReceivedHandler += handler;
+            driver.DataReceived -= driver_DataReceived;
             driver.DataReceived += driver_DataReceived;
 
         }
@@ -1084,8 +1085,7 @@ namespace Ralvenor.Drivers
         public override int Read(byte[] buffer, int offset, int length)
         {
             int readLength = Math.Min(length, buffer.Length - offset);
-            driver.Read(buffer, offset, readLength);
-            return readLength;
+            return driver.Read(buffer, offset, readLength);
         }
 
         /// <summary>
@@ -1136,7 +1136,8 @@ namespace Ralvenor.Drivers
                 {
                     byte mask = 1;
                     int paritySum = 0;
-                    for (int i = 0; i < 8; i++)
+                    // bit 7 carries the parity, so only bit 0 to bit 6 are counted
+                    for (int i = 0; i < 7; i++)
                     {
                         if ((writeBytes[j] & mask) != 0)
                         {
@@ -1148,7 +1149,7 @@ namespace Ralvenor.Drivers
 
                     if ((paritySum % 2) == 0)
                     {
-                        // Bit0 to Bit7 = even
+                        // Bit0 to Bit6 = even
                         if (softParity == Parity.Even)
                             writeBytes[j] &= (0x7F); // set Bit7 = 0
                         else
@@ -1156,7 +1157,7 @@ namespace Ralvenor.Drivers
                     }
                     else
                     {
-                        // Bit0 to Bit7 = odd
+                        // Bit0 to Bit6 = odd
                         if (softParity == Parity.Even)
                             writeBytes[j] |= 0x80;  // set Bit7 = 1
                         else

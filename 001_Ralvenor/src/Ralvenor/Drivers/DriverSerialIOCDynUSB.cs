@@ -135,6 +135,8 @@ namespace Ralvenor.Drivers
 
         public override void DiscardInBuffer()
         {
+            readBufferGetPos = 0;
+            readBufferPutPos = 0;
             driver.Purge(DriverFTD2XXDyn.FTPurgeFlags.FT_PURGE_RX);
         }
 
@@ -332,9 +334,9 @@ namespace Ralvenor.Drivers
         }
 
         /// <summary>
-        /// The return value is the end position (offset plus the bytes read), not a count. For
-        /// example, offset 10 and length 5 return 15. Each byte goes through ReadByte, so each call
-        /// can block.
+        /// The return value is the number of bytes read, not the end position. For example,
+        /// offset 10 and length 5 return 5. Each byte goes through ReadByte, so each call can
+        /// block.
         /// </summary>
         public override int Read(byte[] buffer, int offset, int length)
         {
@@ -343,7 +345,7 @@ namespace Ralvenor.Drivers
             {
                 buffer[count] = ReadByte();
             }
-            return count;
+            return count - offset;
         }
 
         /// <summary>
@@ -442,9 +444,9 @@ namespace Ralvenor.Drivers
                 {
                     byte maskByte = 0x01;
                     int bits = 0;
-                    // All 8 bits are counted, including bit 7 as it arrives. For example, 0x81 has
-                    // two set bits, so Even parity clears bit 7 and sends 0x01.
-                    for (int j = 0; j < 8; j++)
+                    // Bit 0 to bit 6 are counted; bit 7 carries the parity. For example, 0x81 has
+                    // one set bit below bit 7, so Even parity keeps bit 7 and sends 0x81.
+                    for (int j = 0; j < 7; j++)
                     {
                         if ((buffer[i] & maskByte) != 0)
                         {

@@ -43,12 +43,13 @@ namespace Ralvenor.Drivers
         private event DriverCommInterfaceDataReceivedHandler dataReceivedHandler = null;
 
         /// <summary>
-        /// Handlers accumulate, and the internal handler is attached again on every call. Calling
-        /// this twice therefore causes each receive to be read and forwarded twice.
+        /// Handlers accumulate; the internal handler is attached only once, so each receive is
+        /// read once and handed to every handler.
         /// </summary>
         public override void SetDataReceivedHandler(DriverCommInterfaceDataReceivedHandler handler)
         {
             dataReceivedHandler += handler;
+            driver.DataReceived -= driver_DataReceived;
             driver.DataReceived += driver_DataReceived;
         }
 
@@ -254,14 +255,13 @@ namespace Ralvenor.Drivers
         }
 
         /// <summary>
-        /// Count is capped at the space left after offset. The value returned is the requested
-        /// count, not the number of bytes SerialPort actually read.
+        /// Count is capped at the space left after offset. The value returned is the number of
+        /// bytes SerialPort actually read.
         /// </summary>
         public override int Read(byte[] buffer, int offset, int length)
         {
             int count = Math.Min(length, (buffer.Length - offset));
-            driver.Read(buffer, offset, count);
-            return count;
+            return driver.Read(buffer, offset, count);
         }
 
         public override byte ReadByte()
@@ -290,14 +290,14 @@ namespace Ralvenor.Drivers
                 buffer[i] = bytes[offset + i];
             }
             // The soft parity here works the same way as in the USB driver: bit 7 carries Even or
-            // Odd parity over the 8 bits as they arrive.
+            // Odd parity over bit 0 to bit 6.
             if ((dataBits == 8) && ((softParity == Parity.Even) || (softParity == Parity.Odd)))
             {
                 for (int i = 0; i < buffer.Length; i++)
                 {
                     byte maskByte = 0x01;
                     int bits = 0;
-                    for (int j = 0; j < 8; j++)
+                    for (int j = 0; j < 7; j++)
                     {
                         if ((buffer[i] & maskByte) != 0)
                         {

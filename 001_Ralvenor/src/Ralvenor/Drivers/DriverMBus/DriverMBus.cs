@@ -62,7 +62,12 @@ namespace Ralvenor.Drivers.DriverMBus
 
                 // The queue and thread have to exist before Start runs, because Start uses
                 // messageThread. A Thread can be started only once, so after Reset calls Stop,
-                // InitStack must run again to get a fresh thread.
+                // InitStack must run again to get a fresh thread. A thread left by an earlier
+                // InitStack is stopped first, or it would block on its old queue for good.
+                if (messageThread != null)
+                {
+                    Stop();
+                }
                 messageQueue = new ProtocolLayerMessageQueue();
                 messageThread = new Thread(messageLoop);
 
@@ -212,10 +217,9 @@ namespace Ralvenor.Drivers.DriverMBus
                 }
                 catch (Exception ex)
                 {
-                    runMessageLoop = false;
+                    // the failed message is dropped, the loop goes on with the next one
                     exceptionMessage = ex.Message;
                     traceMessageLevel(0, layerName, "Error: " + exceptionMessage, TraceDirections.trcInOut);
-                    traceMessageLevel(0, layerName, "Error: Drivers message queue stopped!", TraceDirections.trcInOut);
                 }
             }
         }

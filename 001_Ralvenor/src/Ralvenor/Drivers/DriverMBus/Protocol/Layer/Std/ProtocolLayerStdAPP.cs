@@ -1351,7 +1351,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             // kept as well.
             MBusDataSLSEL layerData = new MBusDataSLSEL();
 
-            layerData.Command = MBusCommands.MasterDataSend;
+            layerData.Command = MBusCommands.SelectionOfSlaves;
 
             layerData.UserData = data.UserData;
 

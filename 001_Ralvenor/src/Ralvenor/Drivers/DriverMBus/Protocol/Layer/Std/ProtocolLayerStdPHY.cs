@@ -336,26 +336,26 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
         }
 
         /// <summary>
-        /// Writes the frame and then arms echo suppression for exactly the number of bytes sent.
+        /// Arms echo suppression for exactly the number of bytes to send and then writes the frame.
         /// </summary>
         private void transmit(LayerDataPHY pyhData)
         {
             // trace
             traceMessageLevel(3, layerName, buildTraceMessageFormat(pyhData.FrameData, 0, pyhData.FrameData.Length, "{0:X2}"), DriverBase4.TraceDirections.trcOut);
 
-            driver.Write(pyhData.FrameData);
-
             // set remaining bytes
             if (driver.HasEcho)
             {
-                // This is set after Write. Echo bytes that arrive before this line would not be
-                // suppressed.
+                // This is set before Write, so echo bytes that arrive while Write runs are
+                // suppressed too.
                 driver.RemainingEchoBytes = pyhData.FrameData.Length;
             }
             else
             {
                 driver.RemainingEchoBytes = 0;
             }
+
+            driver.Write(pyhData.FrameData);
         }
         #endregion
 
