@@ -259,20 +259,26 @@ namespace Ralvenor.Drivers.DriverMBus
             }
             else if (mbusDatagram.Command == MBusCommands.SlaveACKTransmission)
             {
-                driverResponseACK.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
-                // E5 is also the answer to REQ_UD1 of a slave that has no alarm
-                driverResponseALARM.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
+                lock (MBusResponse.SignalLock)
+                {
+                    driverResponseACK.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
+                    // E5 is also the answer to REQ_UD1 of a slave that has no alarm
+                    driverResponseALARM.ResponseKind = Models.MBus.MBusResponse.ResponseKinds.NormalResponse;
 
-                driverResponseACK.SignalDone();
-                driverResponseALARM.SignalDone();
+                    driverResponseACK.SignalDone();
+                    driverResponseALARM.SignalDone();
+                }
             }
             else if (mbusDatagram.Command == MBusCommands.SlaveReportErrors)
             {
                 // an error report answers whichever request is waiting
-                driverResponseERROR.Bytes = mbusDatagram.UserData;
-                setAllResponseKind(MBusResponse.ResponseKinds.Error);
-                setAllResponseDriverException(new ApplicationException("Slave error report: " + BitConverter.ToString(mbusDatagram.UserData)));
-                signalAllResponsesDone();
+                lock (MBusResponse.SignalLock)
+                {
+                    driverResponseERROR.Bytes = mbusDatagram.UserData;
+                    setAllResponseKind(MBusResponse.ResponseKinds.Error);
+                    setAllResponseDriverException(new ApplicationException("Slave error report: " + BitConverter.ToString(mbusDatagram.UserData)));
+                    signalAllResponsesDone();
+                }
             }
             else
             {

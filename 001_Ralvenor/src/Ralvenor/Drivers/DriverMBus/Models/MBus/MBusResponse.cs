@@ -24,6 +24,13 @@ namespace Ralvenor.Drivers.DriverMBus.Models.MBus
 
 		private AutoResetEvent doneEvent;
 
+		/// <summary>
+		/// Taken by Clear and by the driver while it sets and signals responses. One answer may
+		/// signal several responses; a request that clears its response then waits until that is
+		/// done, so a signal meant for the request before it is reset and not taken as its own.
+		/// </summary>
+		internal static readonly object SignalLock = new object();
+
 		public MBusResponse()
 			{
 			// Created before Clear because Clear resets this event.
@@ -55,12 +62,15 @@ namespace Ralvenor.Drivers.DriverMBus.Models.MBus
 
 		public virtual void Clear()
 			{
-			doneEvent.Reset();
+			lock (SignalLock)
+				{
+				doneEvent.Reset();
 
-			ResponseKind = ResponseKinds.Unknown;
-			DriverException = null;
-			// -1 marks that no meter address has been set yet; real addresses fit in 0 to 255.
-			DeviceAddress = -1;
+				ResponseKind = ResponseKinds.Unknown;
+				DriverException = null;
+				// -1 marks that no meter address has been set yet; real addresses fit in 0 to 255.
+				DeviceAddress = -1;
+				}
 			}
 		} // end of class MBusResponse
 
