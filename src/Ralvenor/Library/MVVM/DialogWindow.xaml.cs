@@ -4,7 +4,7 @@ using System.Windows.Controls;
 namespace Ralvenor.Library.MVVM
 {
     /// <summary>
-    /// Interaction logic for RalvenorDialogWindow.xaml
+    /// Interaction logic for DialogWindow.xaml
     /// </summary>
     public partial class DialogWindow : Window
     {
