@@ -62,7 +62,7 @@ namespace MBusTerminal.Tests
             Assert.True(loaded[1].Enhanced);
 
             var repository = new SLSELDataDefinitionRepository(shipped("master_selection_data.xml"));
-            repository.Add(SLSELData.CreateVDRHeader("3", "11223344", "ABC", "2", "4", false, "0"));
+            repository.Add(SLSELData.CreateSLSELData("3", "11223344", "ABC", "2", "4", false, "0"));
             string file = Path.Combine(folder, "selection.xml");
             repository.Save(file);
 
@@ -74,7 +74,7 @@ namespace MBusTerminal.Tests
         [Fact]
         public void SelectionRowAddedAndCancelledLeavesNoNewData()
         {
-            var collection = new SLSELDataCollectionEditable { SLSELData.CreateVDRHeader("1", "12345678", "TST", "1", "0", false, "0") };
+            var collection = new SLSELDataCollectionEditable { SLSELData.CreateSLSELData("1", "12345678", "TST", "1", "0", false, "0") };
             var row = new SLSELData();
             collection.Add(row);
             // the selection view model marks an added row as new until its first edit ends

@@ -53,9 +53,9 @@ namespace MBusTerminal.ModelAccess
                 return "Device";
             if (a == 0xFB || a == 0xFC)
                 return "Reserved";
-            if (a == 0xFD)
+            if (a == DriverMBus.ADDR_SECONDARY)
                 return "Secondary";
-            if (a == 0xFE || a == 0xFF)
+            if (a == DriverMBus.ADDR_BROADCAST_TEST || a == DriverMBus.ADDR_BROADCAST)
                 return "Broadcast";
 
             // Never reached for 0..255, which is the only range GetAddressList passes in.

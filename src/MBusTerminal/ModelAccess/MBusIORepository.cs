@@ -22,8 +22,7 @@ namespace MBusTerminal.ModelAccess
             // fault before reading the result.
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.RequestUserData2(address);
-                return response;
+                return driver.RequestUserData2(address);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -32,8 +31,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.RequestUserData1(address);
-                return response;
+                return driver.RequestUserData1(address);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -42,8 +40,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.SlaveInitialization(address);
-                return response;
+                return driver.SlaveInitialization(address);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -52,8 +49,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.ApplicationReset(address, resetCode);
-                return response;
+                return driver.ApplicationReset(address, resetCode);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -65,8 +61,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.MasterSendToSlave(rspud);
-                return response;
+                return driver.MasterSendToSlave(rspud);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -75,8 +70,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.SetBaudrate(address, baudrate);
-                return response;
+                return driver.SetBaudrate(address, baudrate);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
 
@@ -88,8 +82,7 @@ namespace MBusTerminal.ModelAccess
         {
             return Task.Factory.StartNew(() =>
             {
-                var response = driver.SlaveSelection(mbusSlaveSelection);
-                return response;
+                return driver.SlaveSelection(mbusSlaveSelection);
             }).ContinueWith(t => { resultMethod(t); }, uiSched);
         }
     }

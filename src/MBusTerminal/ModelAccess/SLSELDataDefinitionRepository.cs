@@ -27,7 +27,7 @@ namespace MBusTerminal.ModelAccess
             return new List<SLSELData>(selectionOfSlaveDataList);
         }
 
-        public SLSELData FindVDRHeader(string id)
+        public SLSELData FindSelectionOfSlaveData(string id)
         {
             if (selectionOfSlaveDataList == null)
                 return null;
@@ -90,14 +90,14 @@ namespace MBusTerminal.ModelAccess
                     // enhanced, where bool.Parse throws) falls back to a single default entry.
                     // Entries parsed before the error are dropped.
                     retList = XDocument.Load(reader).Element("sosdatas").Elements("sosdata")
-                        .Select(manuElem => SLSELData.CreateVDRHeader(
-                            (string)manuElem.Attribute("sos_id"),
-                            (string)manuElem.Attribute("device_no"),
-                            (string)manuElem.Attribute("manufacturer"),
-                            (string)manuElem.Attribute("version"),
-                            (string)manuElem.Attribute("type"),
-                            bool.Parse((string)manuElem.Attribute("enhanced")),
-                            (string)manuElem.Attribute("fabrication_no"))).ToList();
+                        .Select(sosDataElement => SLSELData.CreateSLSELData(
+                            (string)sosDataElement.Attribute("sos_id"),
+                            (string)sosDataElement.Attribute("device_no"),
+                            (string)sosDataElement.Attribute("manufacturer"),
+                            (string)sosDataElement.Attribute("version"),
+                            (string)sosDataElement.Attribute("type"),
+                            bool.Parse((string)sosDataElement.Attribute("enhanced")),
+                            (string)sosDataElement.Attribute("fabrication_no"))).ToList();
                 }
                 catch
                 {
@@ -119,7 +119,7 @@ namespace MBusTerminal.ModelAccess
 
         private static SLSELData getDefaultData()
         {
-            return SLSELData.CreateVDRHeader("1", "12345678", "TST", "1", "0", false, "12345678");
+            return SLSELData.CreateSLSELData("1", "12345678", "TST", "1", "0", false, "12345678");
         }
 
         private static void saveSelectionOfSlaveData(string selectionOfSlaveDataFilePathName,

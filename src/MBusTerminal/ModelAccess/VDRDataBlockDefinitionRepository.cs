@@ -106,12 +106,12 @@ namespace MBusTerminal.ModelAccess
 		/// <summary>
 		/// Save the definition file
 		/// </summary>
-		/// <param name="vdrHeaderDefinitionFilePathName">file to save to</param>
-		public void Save(string vdrHeaderDefinitionFilePathName)
+		/// <param name="vdrDataBlockDefinitionFilePathName">file to save to</param>
+		public void Save(string vdrDataBlockDefinitionFilePathName)
 		{
 			// The path need not be the one loaded from; whatever file is at that path is first
 			// copied to a backup.
-			saveVDRDataBlock(vdrHeaderDefinitionFilePathName, vdrDataBlockList);
+			saveVDRDataBlock(vdrDataBlockDefinitionFilePathName, vdrDataBlockList);
 		}
 
 		#endregion
@@ -140,32 +140,30 @@ namespace MBusTerminal.ModelAccess
 
 					// A missing vdrdatablocks root makes Element return null and the query throw,
 					// which lands in the catch. A missing attribute is passed on as null.
-					List<VDRDataBlock> result = (from manuElem in XDocument.Load(xmlReader).Element("vdrdatablocks").Elements("vdrdatablock")
+					resultVDRDataBlockList = (from dataBlockElement in XDocument.Load(xmlReader).Element("vdrdatablocks").Elements("vdrdatablock")
    					select VDRDataBlock.CreateVDRDataBlock(
-							(string)manuElem.Attribute("set_id"),
-							(string)manuElem.Attribute("block_id"),
-							(string)manuElem.Attribute("unit_no"),
-							(string)manuElem.Attribute("storage_no"),
-							(string)manuElem.Attribute("tariff"),
-							(string)manuElem.Attribute("data_value"),
-							(string)manuElem.Attribute("data_func"),
-							(string)manuElem.Attribute("data_type"),
-							(string)manuElem.Attribute("var_length_type"),
-							(string)manuElem.Attribute("vif"),
-							(string)manuElem.Attribute("vife0"),
-							(string)manuElem.Attribute("vife1"),
-							(string)manuElem.Attribute("vife2"),
-							(string)manuElem.Attribute("vife3"),
-							(string)manuElem.Attribute("vife4"),
-							(string)manuElem.Attribute("vife5"),
-							(string)manuElem.Attribute("vife6"),
-							(string)manuElem.Attribute("vife7"),
-							(string)manuElem.Attribute("vife8"),
-							(string)manuElem.Attribute("vife9"),
-							(string)manuElem.Attribute("vife_plaintext")
+							(string)dataBlockElement.Attribute("set_id"),
+							(string)dataBlockElement.Attribute("block_id"),
+							(string)dataBlockElement.Attribute("unit_no"),
+							(string)dataBlockElement.Attribute("storage_no"),
+							(string)dataBlockElement.Attribute("tariff"),
+							(string)dataBlockElement.Attribute("data_value"),
+							(string)dataBlockElement.Attribute("data_func"),
+							(string)dataBlockElement.Attribute("data_type"),
+							(string)dataBlockElement.Attribute("var_length_type"),
+							(string)dataBlockElement.Attribute("vif"),
+							(string)dataBlockElement.Attribute("vife0"),
+							(string)dataBlockElement.Attribute("vife1"),
+							(string)dataBlockElement.Attribute("vife2"),
+							(string)dataBlockElement.Attribute("vife3"),
+							(string)dataBlockElement.Attribute("vife4"),
+							(string)dataBlockElement.Attribute("vife5"),
+							(string)dataBlockElement.Attribute("vife6"),
+							(string)dataBlockElement.Attribute("vife7"),
+							(string)dataBlockElement.Attribute("vife8"),
+							(string)dataBlockElement.Attribute("vife9"),
+							(string)dataBlockElement.Attribute("vife_plaintext")
 						)).ToList<VDRDataBlock>();
-
-					resultVDRDataBlockList = result;
 				}
 				catch
 				{
@@ -246,10 +244,10 @@ namespace MBusTerminal.ModelAccess
 				// .\data\slave_readout_data.xml_back. The copy is overwritten on each save, so
 				// only the previous version is kept.
 				string backupFilename = Path.GetFileNameWithoutExtension(vdrDataBlockDefinitionFilePathName) + ".xml_back";
-				string mbusProtocolBackupFile = Path.GetFullPath(Path.Combine(path, backupFilename));
+				string backupFilePathName = Path.GetFullPath(Path.Combine(path, backupFilename));
 				if (File.Exists(vdrDataBlockDefinitionFilePathName))
 				{
-					File.Copy(vdrDataBlockDefinitionFilePathName, mbusProtocolBackupFile, true);
+					File.Copy(vdrDataBlockDefinitionFilePathName, backupFilePathName, true);
 				}
 
 				Stream resourceStream = getResourceStreamWrite(vdrDataBlockDefinitionFilePathName);

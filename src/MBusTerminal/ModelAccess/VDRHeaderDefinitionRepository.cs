@@ -24,7 +24,7 @@ namespace MBusTerminal.ModelAccess
 		private const string defaultDeviceType = "0";
 
 		private const string defaultDeviceState = "StatusNoError";
-		private const string defaultDeviceSîgnature = "NoEncryption";
+		private const string defaultDeviceSignature = "NoEncryption";
 
 		/// <summary>
 		/// Never null: it is assigned only from loadVDRHeader, which always returns a list.
@@ -137,20 +137,18 @@ namespace MBusTerminal.ModelAccess
 
 					// The attribute fabircation_no is read and written with this spelling.
 					// Changing one side alone loses the value on reload.
-					List<VDRHeader> result = (from manuElem in XDocument.Load(xmlReader).Element("vdrheaders").Elements("vdrheader")
+					resultVDRHeaderList = (from headerElement in XDocument.Load(xmlReader).Element("vdrheaders").Elements("vdrheader")
 																		select VDRHeader.CreateVDRHeader(
-																			(string)manuElem.Attribute("header_id"),
-																			(string)manuElem.Attribute("device_no"),
-																			(string)manuElem.Attribute("fabircation_no"),
-																			(string)manuElem.Attribute("manufacturer"),
-																			(string)manuElem.Attribute("version"),
-																			(string)manuElem.Attribute("type"),
-																			(string)manuElem.Attribute("access_no"),
-																			(string)manuElem.Attribute("state"),
-																			(string)manuElem.Attribute("signature")
+																			(string)headerElement.Attribute("header_id"),
+																			(string)headerElement.Attribute("device_no"),
+																			(string)headerElement.Attribute("fabircation_no"),
+																			(string)headerElement.Attribute("manufacturer"),
+																			(string)headerElement.Attribute("version"),
+																			(string)headerElement.Attribute("type"),
+																			(string)headerElement.Attribute("access_no"),
+																			(string)headerElement.Attribute("state"),
+																			(string)headerElement.Attribute("signature")
 																		)).ToList<VDRHeader>();
-
-					resultVDRHeaderList = result;
 				}
 				catch
 				{
@@ -184,7 +182,7 @@ namespace MBusTerminal.ModelAccess
 				defaultDeviceType,
 				defaultAccessNo,
 				defaultDeviceState,
-				defaultDeviceSîgnature);
+				defaultDeviceSignature);
 		}
 
 		/// <summary>
@@ -202,10 +200,10 @@ namespace MBusTerminal.ModelAccess
 				// Example: .\data\slave_header_data.xml is copied to
 				// .\data\slave_header_data.xml_back, replacing any earlier backup.
 				string backupFilename = Path.GetFileNameWithoutExtension(vdrHeaderDefinitionFilePathName) + ".xml_back";
-				string mbusProtocolBackupFile = Path.GetFullPath(Path.Combine(path, backupFilename));
+				string backupFilePathName = Path.GetFullPath(Path.Combine(path, backupFilename));
 				if (File.Exists(vdrHeaderDefinitionFilePathName))
 				{
-					File.Copy(vdrHeaderDefinitionFilePathName, mbusProtocolBackupFile, true);
+					File.Copy(vdrHeaderDefinitionFilePathName, backupFilePathName, true);
 				}
 
 				Stream resourceStream = getResourceStreamWrite(vdrHeaderDefinitionFilePathName);

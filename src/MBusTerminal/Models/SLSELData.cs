@@ -22,7 +22,7 @@ namespace MBusTerminal.Models
         public bool Enhanced { get; set; }
         public string FabricationNumber { get; set; }
 
-        public static SLSELData CreateVDRHeader(string sosId, string deviceNumber, string manufacturer, string version,
+        public static SLSELData CreateSLSELData(string sosId, string deviceNumber, string manufacturer, string version,
             string deviceType, bool enhanced, string fabricationNumber)
         {
             return new SLSELData
