@@ -80,12 +80,12 @@ namespace MBusTerminal.ViewModels
             // list is then empty.
             if (Directory.Exists(SetupConfigFilePath))
             {
-                string[] fileDirs = Directory.GetFiles(SetupConfigFilePath, DefaultConfigFileMask, SearchOption.TopDirectoryOnly);
-                foreach (string dir in fileDirs)
+                string[] configFiles = Directory.GetFiles(SetupConfigFilePath, DefaultConfigFileMask, SearchOption.TopDirectoryOnly);
+                foreach (string configFile in configFiles)
                 {
                     // Entries hold only the bare name; SelectedConfigFile rebuilds the full path
                     // by adding the folder and ".conf".
-                    tmpConfigFileCollection.Add(Path.GetFileNameWithoutExtension(dir));
+                    tmpConfigFileCollection.Add(Path.GetFileNameWithoutExtension(configFile));
                 }
             }
             

@@ -424,7 +424,7 @@ namespace MBusTerminal.ViewModels {
         driverMbus.Open(settings.SetupCommPort, Convert.ToInt32(settings.SetupCommBaudrate), 
                                                 settings.SetupCommParity, 
                                                 settings.SetupCommEcho);
-        Messenger.Instance.Send<IMbusDriver>((IMbusDriver) driverMbus, "MBusInterface");  
+        Messenger.Instance.Send<IMbusDriver>(driverMbus, "MBusInterface");  
         applicationStatus.SetApplicationStatus(UserApplicationStatus.Idle, "");
       }
       catch (Exception ex) 
@@ -699,8 +699,6 @@ namespace MBusTerminal.ViewModels {
                                     (System.Reflection.AssemblyProductAttribute)) as System.Reflection.AssemblyProductAttribute).Product;
         string appVersion = (Attribute.GetCustomAttribute(System.Reflection.Assembly.GetExecutingAssembly(), typeof
                                     (System.Reflection.AssemblyFileVersionAttribute)) as System.Reflection.AssemblyFileVersionAttribute).Version;
-        var appCompany    = Attribute.GetCustomAttribute(System.Reflection.Assembly.GetExecutingAssembly(), typeof
-                                    (System.Reflection.AssemblyCompanyAttribute)) as System.Reflection.AssemblyCompanyAttribute;
         RalvenorLicenseRunTime appLicense = AppLicense.Instance.License;
         string appFunctionality = appLicense == null ? null : appLicense.LicenseValue.Functionality.ToString();
         appFunctionality        = appFunctionality ?? "undef";

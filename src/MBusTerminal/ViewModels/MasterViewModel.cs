@@ -998,7 +998,7 @@ namespace MBusTerminal.ViewModels
             {
                 // Slave selection is always sent to address 253, not to a configurable address.
                 // This variant sends an empty selection record.
-                this.repoMBusIO.TaskSlaveSelection(this.mbusInterface, 253, new MBusDataSLSEL(), this.resultACKMethod, this.userInterfaceTaskScheduler);
+                this.repoMBusIO.TaskSlaveSelection(this.mbusInterface, (byte)MBusAddresses.SecondarySelection, new MBusDataSLSEL(), this.resultACKMethod, this.userInterfaceTaskScheduler);
             }
             catch (Exception ex)
             {
@@ -1016,7 +1016,7 @@ namespace MBusTerminal.ViewModels
             try
             {
                 MBusDataSLSEL data = this.getMBusDataSlaveSelection();
-                this.repoMBusIO.TaskSlaveSelection(this.mbusInterface, 253, data, this.resultACKMethod, this.userInterfaceTaskScheduler);
+                this.repoMBusIO.TaskSlaveSelection(this.mbusInterface, (byte)MBusAddresses.SecondarySelection, data, this.resultACKMethod, this.userInterfaceTaskScheduler);
             }
             catch (Exception ex)
             {

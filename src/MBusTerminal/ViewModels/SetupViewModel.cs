@@ -226,8 +226,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool SplitLeftCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         /// <summary>
@@ -258,8 +257,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool SplitRightCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         /// <summary>
@@ -291,8 +289,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool SplitLeftRightCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         private GridLength splitLeftGridWidth;
@@ -354,8 +351,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool PortReloadCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         public ICommand DefaultTracePathCommand {
@@ -382,8 +378,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool DefaultTracePathCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         public ICommand UserTracePathCommand {
@@ -414,8 +409,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool UserTracePathCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         #endregion properties
@@ -449,8 +443,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool DefaultDataFileCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         public ICommand UserSlaveSelectionFileCommand {
@@ -479,8 +472,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool UserSlaveSelectionFileCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         public ICommand UserMasterDataFileCommand {
@@ -509,8 +501,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool UserMasterDataFileCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
 
@@ -540,8 +531,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool UserSlaveHeaderFileCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
 
         public ICommand UserSlaveReadoutFileCommand {
@@ -570,8 +560,7 @@ namespace MBusTerminal.ViewModels {
         /// <param name="parameter"></param>
         /// <returns></returns>
         public bool UserSlaveReadoutFileCanExecute(object parameter) {
-            bool can_execute = true;
-            return can_execute;
+            return true;
         }
         #endregion data files
 

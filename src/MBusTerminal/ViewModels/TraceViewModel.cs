@@ -39,7 +39,6 @@ namespace MBusTerminal.ViewModels
             // FromCurrentSynchronizationContext throws when the calling thread has no
             // synchronization context, so Instance must first be read on the UI thread.
             this.uiTaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
-            this.uiTaskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
 
             this.traceStringCollection = new TraceStringCollection();
             this.initializeTracer();
