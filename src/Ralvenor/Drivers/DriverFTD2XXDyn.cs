@@ -65,13 +65,13 @@ namespace Ralvenor.Drivers
             checkFTD2XX();
             checkForAlreadyOpen();
 
-            int devInteger = 0;
+            int locationId = 0;
             if (flag == FTOpenFlags.FT_OPEN_BY_LOCATION)
             {
                 // For open-by-location the string must hold a decimal integer; Convert.ToInt32
                 // throws FormatException otherwise and the device stays closed.
-                devInteger = Convert.ToInt32(deviceToOpen);
-                this.ptrDeviceHandle = DriverFTD2XXDynWrapper.OpenEx((uint)flag, devInteger);
+                locationId = Convert.ToInt32(deviceToOpen);
+                this.ptrDeviceHandle = DriverFTD2XXDynWrapper.OpenEx((uint)flag, locationId);
             }
             else
                 this.ptrDeviceHandle = DriverFTD2XXDynWrapper.OpenEx((uint)flag, deviceToOpen);
@@ -161,7 +161,7 @@ namespace Ralvenor.Drivers
             uint br = 0;
             // A zero or negative baud rate is passed to the driver as 0.
             if (baudRate > 0) br = (uint)baudRate;
-            DriverFTD2XXDynWrapper.SetBaudRate(this.ptrDeviceHandle, (uint)br);
+            DriverFTD2XXDynWrapper.SetBaudRate(this.ptrDeviceHandle, br);
         }
 
         /// <summary>
@@ -233,8 +233,7 @@ namespace Ralvenor.Drivers
         public void Purge()
         {
             checkEnvironment();
-            // 0x03 is FT_PURGE_RX | FT_PURGE_TX, clearing both the receive and transmit buffers.
-            DriverFTD2XXDynWrapper.Purge(this.ptrDeviceHandle, 0x03u);
+            DriverFTD2XXDynWrapper.Purge(this.ptrDeviceHandle, (uint)(FTPurgeFlags.FT_PURGE_RX | FTPurgeFlags.FT_PURGE_TX));
         }
         #endregion
 
@@ -284,7 +283,7 @@ namespace Ralvenor.Drivers
             // Only RXCHAR is requested, so the event is signalled when bytes arrive but not on
             // modem status changes.
             DriverFTD2XXDynWrapper.SetEventNotification(this.ptrDeviceHandle, mask, this.receiveDataEvent.SafeWaitHandle);
-            this.receiveTask = Task.Factory.StartNew( (Action)(() => 
+            this.receiveTask = Task.Factory.StartNew(() => 
             {
                 // The run flag is set inside the task, so a Close issued before the task starts
                 // can be overwritten here and the loop would run anyway.
@@ -318,7 +317,7 @@ namespace Ralvenor.Drivers
                       this.receiveTaskRun = false;                       
                     }
                 }
-            }));
+            });
         }
 
         public class FTD2XXDataReceivedEvntArgs : EventArgs

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO.Ports;
-using FT_HANDLE = System.UInt32;
 using System.Windows.Threading;
 using System.Threading;
 

@@ -68,7 +68,7 @@ namespace Ralvenor.Drivers
                 // past the end returns false instead of throwing.
                 if(deviceIdentifier.IdentifierListIndex < DriverFTD2XXDynWrapper.DeviceInfoList.Length)
                 { 
-                    if(((IntPtr)DriverFTD2XXDynWrapper.DeviceInfoList[deviceIdentifier.IdentifierListIndex].Handle).ToInt64() == 0)
+                    if(DriverFTD2XXDynWrapper.DeviceInfoList[deviceIdentifier.IdentifierListIndex].Handle.ToInt64() == 0)
                     {
                         returnVal = true;
                     }
@@ -80,7 +80,7 @@ namespace Ralvenor.Drivers
                 {
                     if (deviceIdentifier.Identidfier == DriverFTD2XXDynWrapper.DeviceInfoList[i].SerialNumber)
                     {                     
-                        if(((IntPtr)DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle).ToInt64() == 0)
+                        if(DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle.ToInt64() == 0)
                         {
                             returnVal = true;
                         }
@@ -96,7 +96,7 @@ namespace Ralvenor.Drivers
                     // false.
                     if (Convert.ToUInt32(deviceIdentifier.Identidfier) == DriverFTD2XXDynWrapper.DeviceInfoList[i].LocId)
                     {
-                        if(((IntPtr)DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle).ToInt64() == 0)
+                        if(DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle.ToInt64() == 0)
                         {
                             returnVal = true;
                         }
@@ -109,7 +109,7 @@ namespace Ralvenor.Drivers
                 {
                     if (deviceIdentifier.Identidfier == DriverFTD2XXDynWrapper.DeviceInfoList[i].Description)
                     {
-                        if (((IntPtr)(DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle)).ToInt64() == 0)
+                        if (DriverFTD2XXDynWrapper.DeviceInfoList[i].Handle.ToInt64() == 0)
                         {
                             returnVal = true;
                         }
