@@ -82,7 +82,7 @@ namespace MBusTerminal.ModelAccess
 				// enum names.
 				var item = VDRDataBlock.CreateVDRDataBlock("1",				// = set id
 					block_id.ToString(),		  // = block id
-					vdr_data_block.DIB.DeviceUint.ToString(), // = unit no
+					vdr_data_block.DIB.DeviceUnit.ToString(), // = unit no
 					vdr_data_block.DIB.StorageNumber.ToString(),  // = storage no
 					vdr_data_block.DIB.Tariff.ToString(),		// = tariff
 					vdr_data_block.UD_DataValue,		// = data value

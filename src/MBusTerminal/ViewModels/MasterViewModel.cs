@@ -1116,7 +1116,7 @@ namespace MBusTerminal.ViewModels
                 dataBlock.DIB = new MBusData_DIB();
                 dataBlock.DIB.StorageNumber = Convert.ToUInt64(vdr.StorageNumber);
                 dataBlock.DIB.Tariff = Convert.ToUInt32(vdr.Tariff);
-                dataBlock.DIB.DeviceUint = Convert.ToUInt32(vdr.UnitNumber);
+                dataBlock.DIB.DeviceUnit = Convert.ToUInt32(vdr.UnitNumber);
                 dataBlock.DIB.FunctionFieldType = (Telegram_DIB.FunctionFieldTypes)Enum.Parse(typeof(Telegram_DIB.FunctionFieldTypes), vdr.DataFunction, true);
                 dataBlock.DIB.DataType = (Telegram_DIB.DataTypes)Enum.Parse(typeof(Telegram_DIB.DataTypes), vdr.DataType, true);
 

@@ -378,7 +378,7 @@ namespace MBusTerminal.ViewModels
                 vdbModel.DIB = new MBusData_DIB();
                 vdbModel.DIB.StorageNumber = Convert.ToUInt64(vdb.StorageNumber);
                 vdbModel.DIB.Tariff = Convert.ToUInt32(vdb.Tariff);
-                vdbModel.DIB.DeviceUint = Convert.ToUInt32(vdb.UnitNumber);
+                vdbModel.DIB.DeviceUnit = Convert.ToUInt32(vdb.UnitNumber);
                 vdbModel.DIB.FunctionFieldType = (Telegram_DIB.FunctionFieldTypes)Enum.Parse(typeof(Telegram_DIB.FunctionFieldTypes), vdb.DataFunction, true);
                 vdbModel.DIB.DataType = (Telegram_DIB.DataTypes)Enum.Parse(typeof(Telegram_DIB.DataTypes), vdb.DataType, true);
                 // The variable-length kind is parsed only for variable-length data. Every other

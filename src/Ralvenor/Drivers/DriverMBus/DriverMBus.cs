@@ -748,7 +748,7 @@ namespace Ralvenor.Drivers.DriverMBus
             MBusData_VDB block = new MBusData_VDB();
             block.DIB = new MBusData_DIB();
             block.DIB.DataType = Models.Telegrams.Telegram_DIB.DataTypes.Integer32;
-            block.DIB.DeviceUint = 0;
+            block.DIB.DeviceUnit = 0;
             block.DIB.Tariff = 0;
             block.DIB.FunctionFieldType = Models.Telegrams.Telegram_DIB.FunctionFieldTypes.InstantaneousValue;
             block.DIB.StorageNumber = 0;
@@ -761,7 +761,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block = new MBusData_VDB();
             block.DIB = new MBusData_DIB();
             block.DIB.DataType = Models.Telegrams.Telegram_DIB.DataTypes.Integer32;
-            block.DIB.DeviceUint = 0;
+            block.DIB.DeviceUnit = 0;
             block.DIB.Tariff = 1;
             block.DIB.FunctionFieldType = Models.Telegrams.Telegram_DIB.FunctionFieldTypes.InstantaneousValue;
             block.DIB.StorageNumber = 0;
@@ -774,7 +774,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block = new MBusData_VDB();
             block.DIB = new MBusData_DIB();
             block.DIB.DataType = Models.Telegrams.Telegram_DIB.DataTypes.Integer32;
-            block.DIB.DeviceUint = 0;
+            block.DIB.DeviceUnit = 0;
             block.DIB.Tariff = 2;
             block.DIB.FunctionFieldType = Models.Telegrams.Telegram_DIB.FunctionFieldTypes.InstantaneousValue;
             block.DIB.StorageNumber = 0;
@@ -787,7 +787,7 @@ namespace Ralvenor.Drivers.DriverMBus
             block = new MBusData_VDB();
             block.DIB = new MBusData_DIB();
             block.DIB.DataType = Models.Telegrams.Telegram_DIB.DataTypes.Integer32;
-            block.DIB.DeviceUint = 0;
+            block.DIB.DeviceUnit = 0;
             block.DIB.Tariff = 3;
             block.DIB.FunctionFieldType = Models.Telegrams.Telegram_DIB.FunctionFieldTypes.InstantaneousValue;
             block.DIB.StorageNumber = 0;

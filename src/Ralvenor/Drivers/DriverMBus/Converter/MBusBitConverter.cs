@@ -770,10 +770,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
 
         public static byte[] GetBytesInt16(short val)
         {
-            byte[] ret = BitConverter.GetBytes(val);
-
-
-            return ret;
+            return BitConverter.GetBytes(val);
         }
 
         /// <summary>
@@ -796,10 +793,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
 
         public static byte[] GetBytesInt32(int val)
         {
-            byte[] ret = BitConverter.GetBytes(val);
-
-
-            return ret;
+            return BitConverter.GetBytes(val);
         }
 
         /// <summary>
@@ -821,10 +815,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
 
         public static byte[] GetBytesInt64(long val)
         {
-            byte[] ret = BitConverter.GetBytes(val);
-
-
-            return ret;
+            return BitConverter.GetBytes(val);
         }
 
 
@@ -834,13 +825,13 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
         /// </summary>
         public static byte[] GetBytesDecimal(decimal val)
         {
-            int[] int16Val = Decimal.GetBits(val);
-            byte[] bytes = new byte[int16Val.Length * 2];
+            int[] decimalBits = Decimal.GetBits(val);
+            byte[] bytes = new byte[decimalBits.Length * 2];
 
-            for (int i = 0; i < int16Val.Length; i++)
+            for (int i = 0; i < decimalBits.Length; i++)
             {
-                bytes[i * 2] = (byte)int16Val[i];
-                bytes[i * 2 + 1] = (byte)(int16Val[i] >> 8);
+                bytes[i * 2] = (byte)decimalBits[i];
+                bytes[i * 2 + 1] = (byte)(decimalBits[i] >> 8);
             }
 
             return bytes;
@@ -1116,9 +1107,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
         #region Convert Float
         public static byte[] GetBytesFloat(float f)
         {
-            byte[] b = BitConverter.GetBytes(f);
-
-            return b;
+            return BitConverter.GetBytes(f);
         }
 
         public static float GetFloat(MemoryStream stream)
@@ -1273,7 +1262,7 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
             byte[] valFloat = GetBytesFloat(Convert.ToSingle(strValue));
 
             retBytes = new byte[valFloat.Length + 1];
-            retBytes[0] = (byte)(0xF8);
+            retBytes[0] = 0xF8;
 
             Array.Copy(valFloat, 0, retBytes, 1, valFloat.Length);
 
@@ -1455,11 +1444,11 @@ namespace Ralvenor.Drivers.DriverMBus.Converter
         {
             StringBuilder retBuilder = new StringBuilder();
             
-            UInt16 retValueBytes = BitConverter.ToUInt16(bytes, start);
+            UInt16 packedCode = BitConverter.ToUInt16(bytes, start);
 
-            char bValue1 = (char)((retValueBytes >> 10) + 64); // Bit 15..10
-            char bValue2 = (char)(((retValueBytes & 1023) >> 5) + 64); //Bit 9..5
-            char bValue3 = (char)((retValueBytes & 31) + 64); //Bit 4..0
+            char bValue1 = (char)((packedCode >> 10) + 64); // Bit 15..10
+            char bValue2 = (char)(((packedCode & 1023) >> 5) + 64); //Bit 9..5
+            char bValue3 = (char)((packedCode & 31) + 64); //Bit 4..0
 
             retBuilder.Append(bValue1);
             retBuilder.Append(bValue2);

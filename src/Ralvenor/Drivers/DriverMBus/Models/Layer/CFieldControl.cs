@@ -98,14 +98,14 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 				// a non-broadcast address, since 0xFF gets no FCB tracking.
 				last_fcv_bit = C_FieldFCV.NOTSET;
 
-				if ((byte)function == (byte)C_FieldFunction.SND_NKE)
+				if (function == C_FieldFunction.SND_NKE)
 					{
 					// SND_NKE clears the address's FCB bits (low nibble) but keeps ACD and DFC.
 					resetBitsFCB(A);
 					}
 				else
 					{
-					if (((function == C_FieldFunction.REQ_UD1) || (function == C_FieldFunction.REQ_UD2) || (function == C_FieldFunction.SND_UD)) && (A != 0xFF))
+					if (((function == C_FieldFunction.REQ_UD1) || (function == C_FieldFunction.REQ_UD2) || (function == C_FieldFunction.SND_UD)) && (A != DriverMBus.ADDR_BROADCAST))
 						{
 						last_fcv_bit = C_FieldFCV.SET;
                         c |= (byte)last_fcv_bit;
@@ -135,14 +135,14 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 		/// </summary>
 		public void ToggleFCB(byte A)
 			{
-			if (A != 0xFF)
+			if (A != DriverMBus.ADDR_BROADCAST)
 				{
-				if ((byte)last_function == (byte)C_FieldFunction.SND_NKE)
+				if (last_function == C_FieldFunction.SND_NKE)
 					{
 					setBitsFCB(A);
 					// After SND_NKE both FCBs of the address and of 0xFD are set to 1, so the next
 					// REQ_UD1, REQ_UD2 or SND_UD sends FCB set.
-					setBitsFCB(0xFD);
+					setBitsFCB(DriverMBus.ADDR_SECONDARY);
                     }
 
 				// Toggles only when the last frame actually carried FCV, so frames without FCV
@@ -175,7 +175,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 		private void resetBitsFCB(byte A)
 			{
 			// Clears only the low nibble, i.e. the SND and REQ FCB bits.
-			bit_array[A] &= (byte)(0xF0);
+			bit_array[A] &= 0xF0;
 			}
 
 		private void setBitsFCB(byte A)

@@ -16,10 +16,10 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Layer
 			{
 			}
 
-		public LayerDataAPP(FunctionCodes functionType, InformationCodes dataType, byte deviceAddress)
+		public LayerDataAPP(FunctionCodes functionCode, InformationCodes infoCode, byte deviceAddress)
 			{
-			this.functionCode = functionType;
-			this.infoCode = dataType;
+			this.functionCode = functionCode;
+			this.infoCode = infoCode;
 			this.deviceAddress = deviceAddress;
 			}
 

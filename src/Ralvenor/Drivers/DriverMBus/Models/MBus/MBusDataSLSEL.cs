@@ -17,7 +17,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.MBus
 		public MBusDataSLSEL()
 			: base()
 			{
-			this.DeviceAddress = 253;
+			this.DeviceAddress = DriverMBus.ADDR_SECONDARY;
 			this.Command = MBusCommands.SelectionOfSlaves;
 			this.IdentificationNumber = "";
 			this.ManufacturerIdentification = "";

@@ -16,7 +16,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.MBus
 		private Telegram_DIB.FunctionFieldTypes functionFieldType;
 		private UInt64 storageNumber;
 		private UInt32 tariff;
-		private UInt32 deviceUint;
+		private UInt32 deviceUnit;
 
 		public Telegram_DIB.DataTypes DataType
 			{
@@ -48,10 +48,10 @@ namespace Ralvenor.Drivers.DriverMBus.Models.MBus
 			set { tariff = value; }
 			}
 
-		public UInt32 DeviceUint
+		public UInt32 DeviceUnit
 			{
-			get { return deviceUint; }
-			set { deviceUint = value; }
+			get { return deviceUnit; }
+			set { deviceUnit = value; }
 			}
 		} // end of class MBusData_DIB
 	} // end of namespace Ralvenor.Drivers.DriverMBus.Models.MBus

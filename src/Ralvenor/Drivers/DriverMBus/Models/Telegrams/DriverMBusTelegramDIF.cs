@@ -112,7 +112,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             {
                 // For special functions the function, storage and extension bits stay at their
                 // defaults.
-                dataType = (Telegram_DIB.DataTypes)(((int)dif) & (int)Telegram_DIB.Masks.SpecialFunctionDataTypeMask);
+                dataType = (Telegram_DIB.DataTypes)(dif & (int)Telegram_DIB.Masks.SpecialFunctionDataTypeMask);
             }
         }
         #endregion

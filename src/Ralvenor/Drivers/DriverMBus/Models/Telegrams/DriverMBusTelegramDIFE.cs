@@ -115,8 +115,8 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
                 b = (byte)stream.ReadByte();
                 bytes.Add(b);
                 storageNumber |= ((ulong)(b & (uint)Masks.StorageNumber)) << (4 * c);
-                tariff |= ((uint)(b & (uint)Masks.Tariff)) << (2 * c);
-                deviceUnit |= ((uint)(b & (uint)Masks.DeviceUnit)) << (1 * c);
+                tariff |= (b & (uint)Masks.Tariff) << (2 * c);
+                deviceUnit |= (b & (uint)Masks.DeviceUnit) << (1 * c);
                 c++;
                 // More than ConstDifENumberMax bytes throw. This also stops the loop on a stream
                 // that keeps returning 0xFF (-1 cast to a byte) at its end.

@@ -176,7 +176,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
             version = (byte)stream.ReadByte();
 
             // Device type
-            System.Data.DataRow deviceRow = Telegram_DHTable.FindRecord((int)stream.ReadByte());
+            System.Data.DataRow deviceRow = Telegram_DHTable.FindRecord(stream.ReadByte());
             // An unknown code comes back as the Reserved255 name.
             deviceType = Telegram_DHTable.GetName(deviceRow);
 

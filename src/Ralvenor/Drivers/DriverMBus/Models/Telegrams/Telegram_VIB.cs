@@ -81,7 +81,7 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
         {
             List<byte> buffer = new List<byte>();
 
-            byte b = (byte) vif;
+            byte b = vif;
             // 0xFB, 0xFD and 0xEF name extension tables, so they are meaningless without at least
             // one VIFE.
             if((b == 0xFB)
@@ -123,11 +123,11 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
                 byte[] va = new byte[vifes.Length];
                 for( int i = 0; i < va.Length; i++)
                 {
-                    va[i] = Convert.ToByte( Convert.ToByte(vifes[i]) | 0x80); // set bit7 
+                    va[i] = Convert.ToByte(vifes[i] | 0x80); // set bit7 
                 }
                 // Bit 7 is cleared on the last extension only, marking the end of the chain; for
                 // example VIFEs {0x10, 0x20} become 0x90, 0x20.
-                va[va.Length - 1] = Convert.ToByte( Convert.ToByte(va[va.Length - 1]) & 0x7F ); // clear bit7
+                va[va.Length - 1] = Convert.ToByte(va[va.Length - 1] & 0x7F); // clear bit7
                 
                 buffer.AddRange(va);
             }
@@ -180,14 +180,14 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
                 {
                     if ((vf & 0x80) == 0x80)
                     {
-                        this.vif = Convert.ToByte( Convert.ToByte(vf) & 0x7F ); // clear bit7
+                        this.vif = Convert.ToByte(vf & 0x7F); // clear bit7
                         
                         // Keeps reading while bit 7 is set; the byte with bit 7 clear is the last
                         // extension.
                         do
                         {
                             vf = readVIFE(stream);
-                            efList.Add(Convert.ToByte( Convert.ToByte(vf) & 0x7F )); // clear bit7
+                            efList.Add(Convert.ToByte(vf & 0x7F)); // clear bit7
                         } while ((vf & 0x80) == 0x80);
                     }
                     else

@@ -137,28 +137,28 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
         public static DataTable GetVifTable()
         {
             if (Telegram_VIBTable.vifTable == null)
-                vifTable = Telegram_VIBTable.cretaeVIFTable();
+                vifTable = Telegram_VIBTable.createVIFTable();
             return vifTable;
         }
 
         /// <summary>
         /// Creates an empty table with the column layout the rows below rely on. The column order
         /// is Name, TableType, Code, Scaler, Unit, Desc. Rows.Add fills columns by position, so
-        /// reordering or inserting a column here shifts every value in cretaeVIFTable into the
+        /// reordering or inserting a column here shifts every value in createVIFTable into the
         /// wrong column.
         /// </summary>
         public static DataTable CreateNewVIFTable(string name)
         {
             DataTable dataTable = new DataTable(name);
-            DataColumn column1 = new DataColumn("Name", typeof(string));
+            DataColumn nameColumn = new DataColumn("Name", typeof(string));
             // Unique on Name makes adding a second row with an existing name throw
             // ConstraintException while the table is built. Names must therefore differ across all
             // table types, not just within one. This is why the otherwise equal rows below carry
             // suffixes such as _old.
-            column1.Unique = true;
+            nameColumn.Unique = true;
             // Name-based lookup depends on every row having a name.
-            column1.AllowDBNull = false;
-            dataTable.Columns.Add(column1);
+            nameColumn.AllowDBNull = false;
+            dataTable.Columns.Add(nameColumn);
             dataTable.Columns.Add("TableType", typeof(int));
             dataTable.Columns.Add("Code", typeof(int));
             // Scaler is a double column. Integer literals passed for it, such as 0, 2 or 4, are
@@ -175,548 +175,548 @@ namespace Ralvenor.Drivers.DriverMBus.Models.Telegrams
         /// 3: code 5 gives 10^2 = 100, so a raw value of 1234 reads as 123400 Wh. Rows with scaler
         /// 0 carry no decimal scale.
         /// </summary>
-        private static DataTable cretaeVIFTable()
+        private static DataTable createVIFTable()
         {
             DataTable dataTable = Telegram_VIBTable.CreateNewVIFTable("VIFTable");
             // Primary energy in Wh, codes 0..7, scale 0.001 to 10000. Example: code 2 with raw
             // value 1234 gives 1234 * 0.1 = 123.4 Wh.
-            dataTable.Rows.Add((object)"Energy_Wh_E-3", (object)1, (object)0, (object)0.001, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E-2", (object)1, (object)1, (object)0.01, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E-1", (object)1, (object)2, (object)0.1, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E+0", (object)1, (object)3, (object)1.0, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E+1", (object)1, (object)4, (object)10.0, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E+2", (object)1, (object)5, (object)100.0, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E+3", (object)1, (object)6, (object)1000.0, (object)"Wh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_Wh_E+4", (object)1, (object)7, (object)10000.0, (object)"Wh", (object)"Energy");
+            dataTable.Rows.Add("Energy_Wh_E-3", 1, 0, 0.001, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E-2", 1, 1, 0.01, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E-1", 1, 2, 0.1, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E+0", 1, 3, 1.0, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E+1", 1, 4, 10.0, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E+2", 1, 5, 100.0, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E+3", 1, 6, 1000.0, "Wh", "Energy");
+            dataTable.Rows.Add("Energy_Wh_E+4", 1, 7, 10000.0, "Wh", "Energy");
             // The same codes 0..7 under PrimaryNonMetric carry kBTU instead of Wh. Only the table
             // type passed to FindRecord decides which unit a code gets.
-            dataTable.Rows.Add((object)"Energy_kBTU_E-3", (object)2, (object)0, (object)0.001, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E-2", (object)2, (object)1, (object)0.01, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E-1", (object)2, (object)2, (object)0.1, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E+0", (object)2, (object)3, (object)1.0, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E+1", (object)2, (object)4, (object)10.0, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E+2", (object)2, (object)5, (object)100.0, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E+3", (object)2, (object)6, (object)1000.0, (object)"kBTU", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kBTU_E+4", (object)2, (object)7, (object)10000.0, (object)"kBTU", (object)"Energy");
+            dataTable.Rows.Add("Energy_kBTU_E-3", 2, 0, 0.001, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E-2", 2, 1, 0.01, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E-1", 2, 2, 0.1, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E+0", 2, 3, 1.0, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E+1", 2, 4, 10.0, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E+2", 2, 5, 100.0, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E+3", 2, 6, 1000.0, "kBTU", "Energy");
+            dataTable.Rows.Add("Energy_kBTU_E+4", 2, 7, 10000.0, "kBTU", "Energy");
             // kJ energy uses codes 8..15 with the same exponent pattern, (code & 7) - 3. Code 11
             // gives scale 1.0.
-            dataTable.Rows.Add((object)"Energy_kJ_E-3", (object)1, (object)8, (object)0.001, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E-2", (object)1, (object)9, (object)0.01, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E-1", (object)1, (object)10, (object)0.1, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E+0", (object)1, (object)11, (object)1.0, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E+1", (object)1, (object)12, (object)10.0, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E+2", (object)1, (object)13, (object)100.0, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E+3", (object)1, (object)14, (object)1000.0, (object)"kJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_kJ_E+4", (object)1, (object)15, (object)10000.0, (object)"kJ", (object)"Energy");
+            dataTable.Rows.Add("Energy_kJ_E-3", 1, 8, 0.001, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E-2", 1, 9, 0.01, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E-1", 1, 10, 0.1, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E+0", 1, 11, 1.0, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E+1", 1, 12, 10.0, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E+2", 1, 13, 100.0, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E+3", 1, 14, 1000.0, "kJ", "Energy");
+            dataTable.Rows.Add("Energy_kJ_E+4", 1, 15, 10000.0, "kJ", "Energy");
             // Volume in litres, codes 16..23. Code 19 gives scale 1.0, so a raw value of 250 reads
             // as 250 l.
-            dataTable.Rows.Add((object)"Volume_l_E-3", (object)1, (object)16, (object)0.001, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E-2", (object)1, (object)17, (object)0.01, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E-1", (object)1, (object)18, (object)0.1, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E+0", (object)1, (object)19, (object)1.0, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E+1", (object)1, (object)20, (object)10.0, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E+2", (object)1, (object)21, (object)100.0, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E+3", (object)1, (object)22, (object)1000.0, (object)"l", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_l_E+4", (object)1, (object)23, (object)10000.0, (object)"l", (object)"Volume");
+            dataTable.Rows.Add("Volume_l_E-3", 1, 16, 0.001, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E-2", 1, 17, 0.01, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E-1", 1, 18, 0.1, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E+0", 1, 19, 1.0, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E+1", 1, 20, 10.0, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E+2", 1, 21, 100.0, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E+3", 1, 22, 1000.0, "l", "Volume");
+            dataTable.Rows.Add("Volume_l_E+4", 1, 23, 10000.0, "l", "Volume");
             // Non-metric counterpart of the litre rows, with the same codes 16..23 under table
             // type 2.
-            dataTable.Rows.Add((object)"Volume_USgal_E-3", (object)2, (object)16, (object)0.001, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E-2", (object)2, (object)17, (object)0.01, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E-1", (object)2, (object)18, (object)0.1, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E+0", (object)2, (object)19, (object)1.0, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E+1", (object)2, (object)20, (object)10.0, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E+2", (object)2, (object)21, (object)100.0, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E+3", (object)2, (object)22, (object)1000.0, (object)"USgal", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_USgal_E+4", (object)2, (object)23, (object)10000.0, (object)"USgal", (object)"Volume");
+            dataTable.Rows.Add("Volume_USgal_E-3", 2, 16, 0.001, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E-2", 2, 17, 0.01, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E-1", 2, 18, 0.1, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E+0", 2, 19, 1.0, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E+1", 2, 20, 10.0, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E+2", 2, 21, 100.0, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E+3", 2, 22, 1000.0, "USgal", "Volume");
+            dataTable.Rows.Add("Volume_USgal_E+4", 2, 23, 10000.0, "USgal", "Volume");
             // Mass in kg, codes 24..31, with the same exponent pattern as the groups above.
-            dataTable.Rows.Add((object)"Mass_kg_E-3", (object)1, (object)24, (object)0.001, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E-2", (object)1, (object)25, (object)0.01, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E-1", (object)1, (object)26, (object)0.1, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E+0", (object)1, (object)27, (object)1.0, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E+1", (object)1, (object)28, (object)10.0, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E+2", (object)1, (object)29, (object)100.0, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E+3", (object)1, (object)30, (object)1000.0, (object)"kg", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_kg_E+4", (object)1, (object)31, (object)10000.0, (object)"kg", (object)"Mass");
+            dataTable.Rows.Add("Mass_kg_E-3", 1, 24, 0.001, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E-2", 1, 25, 0.01, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E-1", 1, 26, 0.1, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E+0", 1, 27, 1.0, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E+1", 1, 28, 10.0, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E+2", 1, 29, 100.0, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E+3", 1, 30, 1000.0, "kg", "Mass");
+            dataTable.Rows.Add("Mass_kg_E+4", 1, 31, 10000.0, "kg", "Mass");
             // Time-based rows change the unit instead of the exponent, so the scale stays 1.0 and
             // the unit column carries the step: code 32 is seconds, 33 minutes, 34 hours and 35
             // days.
-            dataTable.Rows.Add((object)"OnTime_s", (object)1, (object)32, (object)1.0, (object)"s", (object)"On time");
-            dataTable.Rows.Add((object)"OnTime_min", (object)1, (object)33, (object)1.0, (object)"min", (object)"On time");
-            dataTable.Rows.Add((object)"OnTime_h", (object)1, (object)34, (object)1.0, (object)"h", (object)"On time");
-            dataTable.Rows.Add((object)"OnTime_d", (object)1, (object)35, (object)1.0, (object)"d", (object)"On time");
-            dataTable.Rows.Add((object)"OperatingTime_s", (object)1, (object)36, (object)1.0, (object)"s", (object)"Operating time");
-            dataTable.Rows.Add((object)"OperatingTime_min", (object)1, (object)37, (object)1.0, (object)"min", (object)"Operating time");
-            dataTable.Rows.Add((object)"OperatingTime_h", (object)1, (object)38, (object)1.0, (object)"h", (object)"Operating time");
-            dataTable.Rows.Add((object)"OperatingTime_d", (object)1, (object)39, (object)1.0, (object)"d", (object)"Operating time");
+            dataTable.Rows.Add("OnTime_s", 1, 32, 1.0, "s", "On time");
+            dataTable.Rows.Add("OnTime_min", 1, 33, 1.0, "min", "On time");
+            dataTable.Rows.Add("OnTime_h", 1, 34, 1.0, "h", "On time");
+            dataTable.Rows.Add("OnTime_d", 1, 35, 1.0, "d", "On time");
+            dataTable.Rows.Add("OperatingTime_s", 1, 36, 1.0, "s", "Operating time");
+            dataTable.Rows.Add("OperatingTime_min", 1, 37, 1.0, "min", "Operating time");
+            dataTable.Rows.Add("OperatingTime_h", 1, 38, 1.0, "h", "Operating time");
+            dataTable.Rows.Add("OperatingTime_d", 1, 39, 1.0, "d", "Operating time");
             // Power in W, codes 40..47. Code 44 gives scale 10, so a raw value of 7 reads as 70 W.
-            dataTable.Rows.Add((object)"Power_W_E-3", (object)1, (object)40, (object)0.001, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E-2", (object)1, (object)41, (object)0.01, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E-1", (object)1, (object)42, (object)0.1, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E+0", (object)1, (object)43, (object)1.0, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E+1", (object)1, (object)44, (object)10.0, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E+2", (object)1, (object)45, (object)100.0, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E+3", (object)1, (object)46, (object)1000.0, (object)"W", (object)"Power");
-            dataTable.Rows.Add((object)"Power_W_E+4", (object)1, (object)47, (object)10000.0, (object)"W", (object)"Power");
+            dataTable.Rows.Add("Power_W_E-3", 1, 40, 0.001, "W", "Power");
+            dataTable.Rows.Add("Power_W_E-2", 1, 41, 0.01, "W", "Power");
+            dataTable.Rows.Add("Power_W_E-1", 1, 42, 0.1, "W", "Power");
+            dataTable.Rows.Add("Power_W_E+0", 1, 43, 1.0, "W", "Power");
+            dataTable.Rows.Add("Power_W_E+1", 1, 44, 10.0, "W", "Power");
+            dataTable.Rows.Add("Power_W_E+2", 1, 45, 100.0, "W", "Power");
+            dataTable.Rows.Add("Power_W_E+3", 1, 46, 1000.0, "W", "Power");
+            dataTable.Rows.Add("Power_W_E+4", 1, 47, 10000.0, "W", "Power");
             // Non-metric power under table type 2, with the same codes 40..47 as the W rows.
-            dataTable.Rows.Add((object)"Power_mBTU/s_E-3", (object)2, (object)40, (object)0.001, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E-2", (object)2, (object)41, (object)0.01, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E-1", (object)2, (object)42, (object)0.1, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E+0", (object)2, (object)43, (object)1.0, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E+1", (object)2, (object)44, (object)10.0, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E+2", (object)2, (object)45, (object)100.0, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E+3", (object)2, (object)46, (object)1000.0, (object)"mBTU", (object)"Power");
-            dataTable.Rows.Add((object)"Power_mBTU/s_E+4", (object)2, (object)47, (object)10000.0, (object)"mBTU", (object)"Power");
+            dataTable.Rows.Add("Power_mBTU/s_E-3", 2, 40, 0.001, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E-2", 2, 41, 0.01, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E-1", 2, 42, 0.1, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E+0", 2, 43, 1.0, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E+1", 2, 44, 10.0, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E+2", 2, 45, 100.0, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E+3", 2, 46, 1000.0, "mBTU", "Power");
+            dataTable.Rows.Add("Power_mBTU/s_E+4", 2, 47, 10000.0, "mBTU", "Power");
             // Power in kJ/h, codes 48..55, with the same exponent pattern.
-            dataTable.Rows.Add((object)"Power_kJ/h_E-3", (object)1, (object)48, (object)0.001, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E-2", (object)1, (object)49, (object)0.01, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E-1", (object)1, (object)50, (object)0.1, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E+0", (object)1, (object)51, (object)1.0, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E+1", (object)1, (object)52, (object)10.0, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E+2", (object)1, (object)53, (object)100.0, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E+3", (object)1, (object)54, (object)1000.0, (object)"kJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"Power_kJ/h_E+4", (object)1, (object)55, (object)10000.0, (object)"kJ/h", (object)"Power");
+            dataTable.Rows.Add("Power_kJ/h_E-3", 1, 48, 0.001, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E-2", 1, 49, 0.01, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E-1", 1, 50, 0.1, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E+0", 1, 51, 1.0, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E+1", 1, 52, 10.0, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E+2", 1, 53, 100.0, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E+3", 1, 54, 1000.0, "kJ/h", "Power");
+            dataTable.Rows.Add("Power_kJ/h_E+4", 1, 55, 10000.0, "kJ/h", "Power");
             // Volume flow in l/h, codes 56..63.
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E-3", (object)1, (object)56, (object)0.001, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E-2", (object)1, (object)57, (object)0.01, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E-1", (object)1, (object)58, (object)0.1, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E+0", (object)1, (object)59, (object)1.0, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E+1", (object)1, (object)60, (object)10.0, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E+2", (object)1, (object)61, (object)100.0, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E+3", (object)1, (object)62, (object)1000.0, (object)"l/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_l/h_E+4", (object)1, (object)63, (object)10000.0, (object)"l/h", (object)"Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E-3", 1, 56, 0.001, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E-2", 1, 57, 0.01, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E-1", 1, 58, 0.1, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E+0", 1, 59, 1.0, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E+1", 1, 60, 10.0, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E+2", 1, 61, 100.0, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E+3", 1, 62, 1000.0, "l/h", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_l/h_E+4", 1, 63, 10000.0, "l/h", "Volume flow");
             // These flow groups start one decade lower than the groups above: the exponent is
             // (code & 7) - 4. Code 64 gives 0.0001 and code 71 gives 1000.
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E-4", (object)1, (object)64, (object)0.0001, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E-3", (object)1, (object)65, (object)0.001, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E-2", (object)1, (object)66, (object)0.01, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E-1", (object)1, (object)67, (object)0.1, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E+0", (object)1, (object)68, (object)1.0, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E+1", (object)1, (object)69, (object)10.0, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E+2", (object)1, (object)70, (object)100.0, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_l/min_E+3", (object)1, (object)71, (object)1000.0, (object)"l/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E-4", (object)2, (object)64, (object)0.0001, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E-3", (object)2, (object)65, (object)0.001, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E-2", (object)2, (object)66, (object)0.01, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E-1", (object)2, (object)67, (object)0.1, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E+0", (object)2, (object)68, (object)1.0, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E+1", (object)2, (object)69, (object)10.0, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E+2", (object)2, (object)70, (object)100.0, (object)"USgal/min", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_USgal/min_E+3", (object)2, (object)71, (object)1000.0, (object)"USgal/min", (object)"Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E-4", 1, 64, 0.0001, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E-3", 1, 65, 0.001, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E-2", 1, 66, 0.01, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E-1", 1, 67, 0.1, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E+0", 1, 68, 1.0, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E+1", 1, 69, 10.0, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E+2", 1, 70, 100.0, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_l/min_E+3", 1, 71, 1000.0, "l/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E-4", 2, 64, 0.0001, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E-3", 2, 65, 0.001, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E-2", 2, 66, 0.01, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E-1", 2, 67, 0.1, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E+0", 2, 68, 1.0, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E+1", 2, 69, 10.0, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E+2", 2, 70, 100.0, "USgal/min", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_USgal/min_E+3", 2, 71, 1000.0, "USgal/min", "Volume flow ext.");
             // ml/s returns to the (code & 7) - 3 pattern, so code 72 gives 0.001 and code 79 gives
             // 10000.
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E-3", (object)1, (object)72, (object)0.001, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E-2", (object)1, (object)73, (object)0.01, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E-1", (object)1, (object)74, (object)0.1, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E+0", (object)1, (object)75, (object)1.0, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E+1", (object)1, (object)76, (object)10.0, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E+2", (object)1, (object)77, (object)100.0, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E+3", (object)1, (object)78, (object)1000.0, (object)"ml/s", (object)"Volume flow ext.");
-            dataTable.Rows.Add((object)"VolumeFlow_ml/s_E+4", (object)1, (object)79, (object)10000.0, (object)"ml/s", (object)"Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E-3", 1, 72, 0.001, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E-2", 1, 73, 0.01, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E-1", 1, 74, 0.1, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E+0", 1, 75, 1.0, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E+1", 1, 76, 10.0, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E+2", 1, 77, 100.0, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E+3", 1, 78, 1000.0, "ml/s", "Volume flow ext.");
+            dataTable.Rows.Add("VolumeFlow_ml/s_E+4", 1, 79, 10000.0, "ml/s", "Volume flow ext.");
             // Mass flow in kg/h, codes 80..87.
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E-3", (object)1, (object)80, (object)0.001, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E-2", (object)1, (object)81, (object)0.01, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E-1", (object)1, (object)82, (object)0.1, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E+0", (object)1, (object)83, (object)1.0, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E+1", (object)1, (object)84, (object)10.0, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E+2", (object)1, (object)85, (object)100.0, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E+3", (object)1, (object)86, (object)1000.0, (object)"kg/h", (object)"Mass flow");
-            dataTable.Rows.Add((object)"MassFlow_kg/h_E+4", (object)1, (object)87, (object)10000.0, (object)"kg/h", (object)"Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E-3", 1, 80, 0.001, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E-2", 1, 81, 0.01, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E-1", 1, 82, 0.1, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E+0", 1, 83, 1.0, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E+1", 1, 84, 10.0, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E+2", 1, 85, 100.0, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E+3", 1, 86, 1000.0, "kg/h", "Mass flow");
+            dataTable.Rows.Add("MassFlow_kg/h_E+4", 1, 87, 10000.0, "kg/h", "Mass flow");
             // Temperature groups span four codes, so the exponent is (code & 3) - 3. Code 90 gives
             // 0.1, so a raw value of 655 reads as 65.5 °C.
-            dataTable.Rows.Add((object)"TemparatureFlow_°C_E-3", (object)1, (object)88, (object)0.001, (object)"°C", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°C_E-2", (object)1, (object)89, (object)0.01, (object)"°C", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°C_E-1", (object)1, (object)90, (object)0.1, (object)"°C", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°C_E+0", (object)1, (object)91, (object)1.0, (object)"°C", (object)"Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°C_E-3", 1, 88, 0.001, "°C", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°C_E-2", 1, 89, 0.01, "°C", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°C_E-1", 1, 90, 0.1, "°C", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°C_E+0", 1, 91, 1.0, "°C", "Temperature flow");
             // Fahrenheit counterparts under table type 2, with the same codes 88..91.
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-3", (object)2, (object)88, (object)0.001, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-2", (object)2, (object)89, (object)0.01, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-1", (object)2, (object)90, (object)0.1, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E+0", (object)2, (object)91, (object)1.0, (object)"°F", (object)"Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-3", 2, 88, 0.001, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-2", 2, 89, 0.01, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-1", 2, 90, 0.1, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E+0", 2, 91, 1.0, "°F", "Temperature flow");
             // Return temperature, codes 92..95, with the same four-step pattern.
-            dataTable.Rows.Add((object)"TemparatureReturn_°C_E-3", (object)1, (object)92, (object)0.001, (object)"°C", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°C_E-2", (object)1, (object)93, (object)0.01, (object)"°C", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°C_E-1", (object)1, (object)94, (object)0.1, (object)"°C", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°C_E+0", (object)1, (object)95, (object)1.0, (object)"°C", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-3", (object)2, (object)92, (object)0.001, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-2", (object)2, (object)93, (object)0.01, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-1", (object)2, (object)94, (object)0.1, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E+0", (object)2, (object)95, (object)1.0, (object)"°F", (object)"Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°C_E-3", 1, 92, 0.001, "°C", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°C_E-2", 1, 93, 0.01, "°C", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°C_E-1", 1, 94, 0.1, "°C", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°C_E+0", 1, 95, 1.0, "°C", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-3", 2, 92, 0.001, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-2", 2, 93, 0.01, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-1", 2, 94, 0.1, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E+0", 2, 95, 1.0, "°F", "Temperature return");
             // Temperature difference in mK starts at exponent zero: the exponent is code & 3. Code
             // 97 gives 10, so a raw value of 12 reads as 120 mK.
-            dataTable.Rows.Add((object)"TemparatureDiff_mK_E+0", (object)1, (object)96, (object)1.0, (object)"mK", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_mK_E+1", (object)1, (object)97, (object)10.0, (object)"mK", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_mK_E+2", (object)1, (object)98, (object)100.0, (object)"mK", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_mK_E+3", (object)1, (object)99, (object)1000.0, (object)"mK", (object)"Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_mK_E+0", 1, 96, 1.0, "mK", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_mK_E+1", 1, 97, 10.0, "mK", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_mK_E+2", 1, 98, 100.0, "mK", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_mK_E+3", 1, 99, 1000.0, "mK", "Temperature difference");
             // The Fahrenheit difference rows under table type 2 use the (code & 3) - 3 pattern
             // instead, unlike the mK rows with the same codes.
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-3", (object)2, (object)96, (object)0.001, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-2", (object)2, (object)97, (object)0.01, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-1", (object)2, (object)98, (object)0.1, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E+0", (object)2, (object)99, (object)1.0, (object)"°F", (object)"Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-3", 2, 96, 0.001, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-2", 2, 97, 0.01, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-1", 2, 98, 0.1, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E+0", 2, 99, 1.0, "°F", "Temperature difference");
             // External temperature, codes 100..103, with exponent (code & 3) - 3.
-            dataTable.Rows.Add((object)"TemparatureExternal_C_E-3", (object)1, (object)100, (object)0.001, (object)"°C", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_C_E-2", (object)1, (object)101, (object)0.01, (object)"°C", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_C_E-1", (object)1, (object)102, (object)0.1, (object)"°C", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_C_E+0", (object)1, (object)103, (object)1.0, (object)"°C", (object)"Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_C_E-3", 1, 100, 0.001, "°C", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_C_E-2", 1, 101, 0.01, "°C", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_C_E-1", 1, 102, 0.1, "°C", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_C_E+0", 1, 103, 1.0, "°C", "Temperature external");
             // Pressure in bar, codes 104..107, with exponent (code & 3) - 3.
-            dataTable.Rows.Add((object)"Pressure_bar_E-3", (object)1, (object)104, (object)0.001, (object)"bar", (object)"Pressure");
-            dataTable.Rows.Add((object)"Pressure_bar_E-2", (object)1, (object)105, (object)0.01, (object)"bar", (object)"Pressure");
-            dataTable.Rows.Add((object)"Pressure_bar_E-1", (object)1, (object)106, (object)0.1, (object)"bar", (object)"Pressure");
-            dataTable.Rows.Add((object)"Pressure_bar_E+0", (object)1, (object)107, (object)1.0, (object)"bar", (object)"Pressure");
+            dataTable.Rows.Add("Pressure_bar_E-3", 1, 104, 0.001, "bar", "Pressure");
+            dataTable.Rows.Add("Pressure_bar_E-2", 1, 105, 0.01, "bar", "Pressure");
+            dataTable.Rows.Add("Pressure_bar_E-1", 1, 106, 0.1, "bar", "Pressure");
+            dataTable.Rows.Add("Pressure_bar_E+0", 1, 107, 1.0, "bar", "Pressure");
             // For the date rows the Scaler column holds 2 or 4, paired with the type letter G or F
             // in Unit, rather than a power of ten. Multiplying a reading by this value would not
             // give a scaled quantity.
-            dataTable.Rows.Add((object)"TimePointDate", (object)1, (object)108, (object)2, (object)"G", (object)"Time point date actual or associated with a storage number/function (type G)");
-            dataTable.Rows.Add((object)"TimePointDateTime", (object)1, (object)109, (object)4, (object)"F", (object)"Time point date and time actual or associated with a storage number/function (type F)");
-            dataTable.Rows.Add((object)"UnitsForHCA", (object)1, (object)110, (object)1.0, (object)"", (object)"units for H.C.A.");
+            dataTable.Rows.Add("TimePointDate", 1, 108, 2, "G", "Time point date actual or associated with a storage number/function (type G)");
+            dataTable.Rows.Add("TimePointDateTime", 1, 109, 4, "F", "Time point date and time actual or associated with a storage number/function (type F)");
+            dataTable.Rows.Add("UnitsForHCA", 1, 110, 1.0, "", "units for H.C.A.");
             // Marker rows from here on carry scaler 0 and an empty unit. They name a code's role
             // rather than a measured quantity.
-            dataTable.Rows.Add((object)"ThirdExtension", (object)1, (object)111, (object)0, (object)"", (object)"Third VIF extension table");
+            dataTable.Rows.Add("ThirdExtension", 1, 111, 0, "", "Third VIF extension table");
             // Duration rows step the unit with the code (s, min, h, d) and keep scale 1.0, like
             // the on-time rows.
-            dataTable.Rows.Add((object)"AveragingDuration_s", (object)1, (object)112, (object)1.0, (object)"s", (object)"Averaging duration");
-            dataTable.Rows.Add((object)"AveragingDuration_min", (object)1, (object)113, (object)1.0, (object)"min", (object)"Averaging duration");
-            dataTable.Rows.Add((object)"AveragingDuration_h", (object)1, (object)114, (object)1.0, (object)"h", (object)"Averaging duration");
-            dataTable.Rows.Add((object)"AveragingDuration_d", (object)1, (object)115, (object)1.0, (object)"d", (object)"Averaging duration");
-            dataTable.Rows.Add((object)"ActualityDuration_s", (object)1, (object)116, (object)1.0, (object)"s", (object)"Actuality duration");
-            dataTable.Rows.Add((object)"ActualityDuration_min", (object)1, (object)117, (object)1.0, (object)"min", (object)"Actuality duration");
-            dataTable.Rows.Add((object)"ActualityDuration_h", (object)1, (object)118, (object)1.0, (object)"h", (object)"Actuality duration");
-            dataTable.Rows.Add((object)"ActualityDuration_d", (object)1, (object)119, (object)1.0, (object)"d", (object)"Actuality duration");
-            dataTable.Rows.Add((object)"FabricationNumber", (object)1, (object)120, (object)0, (object)"", (object)"Fabrication number");
-            dataTable.Rows.Add((object)"Identification", (object)1, (object)121, (object)0, (object)"", (object)"Identification");
-            dataTable.Rows.Add((object)"Address", (object)1, (object)122, (object)0, (object)"", (object)"Address");
+            dataTable.Rows.Add("AveragingDuration_s", 1, 112, 1.0, "s", "Averaging duration");
+            dataTable.Rows.Add("AveragingDuration_min", 1, 113, 1.0, "min", "Averaging duration");
+            dataTable.Rows.Add("AveragingDuration_h", 1, 114, 1.0, "h", "Averaging duration");
+            dataTable.Rows.Add("AveragingDuration_d", 1, 115, 1.0, "d", "Averaging duration");
+            dataTable.Rows.Add("ActualityDuration_s", 1, 116, 1.0, "s", "Actuality duration");
+            dataTable.Rows.Add("ActualityDuration_min", 1, 117, 1.0, "min", "Actuality duration");
+            dataTable.Rows.Add("ActualityDuration_h", 1, 118, 1.0, "h", "Actuality duration");
+            dataTable.Rows.Add("ActualityDuration_d", 1, 119, 1.0, "d", "Actuality duration");
+            dataTable.Rows.Add("FabricationNumber", 1, 120, 0, "", "Fabrication number");
+            dataTable.Rows.Add("Identification", 1, 121, 0, "", "Identification");
+            dataTable.Rows.Add("Address", 1, 122, 0, "", "Address");
             // This row stores its code above 127, so the code lookup finds it by the whole byte.
-            dataTable.Rows.Add((object)"Use_Alternate_Extension", (object)1, (object)251, (object)0, (object)"", (object)"First VIF extension table");
-            dataTable.Rows.Add((object)"Use_Plaintext", (object)1, (object)124, (object)0, (object)"", (object)"VIF in following string (first byte is length)");
+            dataTable.Rows.Add("Use_Alternate_Extension", 1, 251, 0, "", "First VIF extension table");
+            dataTable.Rows.Add("Use_Plaintext", 1, 124, 0, "", "VIF in following string (first byte is length)");
             // Stored above 127 like Use_Alternate_Extension.
-            dataTable.Rows.Add((object)"Use_Main_Extension", (object)1, (object)253, (object)0, (object)"", (object)"Second VIF extension table");
-            dataTable.Rows.Add((object)"Any_VIF", (object)1, (object)126, (object)0, (object)"", (object)"Used for readout selection of all VIF's");
-            dataTable.Rows.Add((object)"Man_Specific", (object)1, (object)127, (object)0, (object)"", (object)"VIFE's and data of this block are manufacturer specific");
+            dataTable.Rows.Add("Use_Main_Extension", 1, 253, 0, "", "Second VIF extension table");
+            dataTable.Rows.Add("Any_VIF", 1, 126, 0, "", "Used for readout selection of all VIF's");
+            dataTable.Rows.Add("Man_Specific", 1, 127, 0, "", "VIFE's and data of this block are manufacturer specific");
             // MainExtension (table type 3) rows start again at code 0. Codes here overlap Primary
             // codes but are kept apart by table type. Credit and debit each span four codes with
             // exponent (code & 3) - 3.
-            dataTable.Rows.Add((object)"Credit_E-3", (object)3, (object)0, (object)0.001, (object)"Currency", (object)"Credit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Credit_E-2", (object)3, (object)1, (object)0.01, (object)"Currency", (object)"Credit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Credit_E-1", (object)3, (object)2, (object)0.1, (object)"Currency", (object)"Credit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Credit_E+0", (object)3, (object)3, (object)1.0, (object)"Currency", (object)"Credit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Debit_E-3", (object)3, (object)4, (object)0.001, (object)"Currency", (object)"Debit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Debit_E-2", (object)3, (object)5, (object)0.01, (object)"Currency", (object)"Debit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Debit_E-1", (object)3, (object)6, (object)0.1, (object)"Currency", (object)"Debit of the nominal local legal currency units");
-            dataTable.Rows.Add((object)"Debit_E+0", (object)3, (object)7, (object)1.0, (object)"Currency", (object)"Debit of the nominal local legal currency units");
+            dataTable.Rows.Add("Credit_E-3", 3, 0, 0.001, "Currency", "Credit of the nominal local legal currency units");
+            dataTable.Rows.Add("Credit_E-2", 3, 1, 0.01, "Currency", "Credit of the nominal local legal currency units");
+            dataTable.Rows.Add("Credit_E-1", 3, 2, 0.1, "Currency", "Credit of the nominal local legal currency units");
+            dataTable.Rows.Add("Credit_E+0", 3, 3, 1.0, "Currency", "Credit of the nominal local legal currency units");
+            dataTable.Rows.Add("Debit_E-3", 3, 4, 0.001, "Currency", "Debit of the nominal local legal currency units");
+            dataTable.Rows.Add("Debit_E-2", 3, 5, 0.01, "Currency", "Debit of the nominal local legal currency units");
+            dataTable.Rows.Add("Debit_E-1", 3, 6, 0.1, "Currency", "Debit of the nominal local legal currency units");
+            dataTable.Rows.Add("Debit_E+0", 3, 7, 1.0, "Currency", "Debit of the nominal local legal currency units");
             // Scale 1.0 with a count unit: the value is used as read.
-            dataTable.Rows.Add((object)"AccessNumber", (object)3, (object)8, (object)1.0, (object)"count", (object)"Access number (transmission count)");
-            dataTable.Rows.Add((object)"DeviceType", (object)3, (object)9, (object)0, (object)"", (object)"Device type");
-            dataTable.Rows.Add((object)"Manufacturer", (object)3, (object)10, (object)0, (object)"", (object)"Manufacturer");
-            dataTable.Rows.Add((object)"ParameterSetIdentification", (object)3, (object)11, (object)0, (object)"", (object)"Parameter set identification");
-            dataTable.Rows.Add((object)"ModelVersion", (object)3, (object)12, (object)0, (object)"", (object)"Model/Version");
-            dataTable.Rows.Add((object)"HardwareVersion", (object)3, (object)13, (object)0, (object)"", (object)"Hardware version number");
-            dataTable.Rows.Add((object)"Metrology", (object)3, (object)14, (object)0, (object)"", (object)"Metrology (firmware) version number");
-            dataTable.Rows.Add((object)"OtherSoftwareVersion", (object)3, (object)15, (object)0, (object)"", (object)"Other software version number");
-            dataTable.Rows.Add((object)"CustomerLocation", (object)3, (object)16, (object)0, (object)"", (object)"Customer location");
-            dataTable.Rows.Add((object)"Customer", (object)3, (object)17, (object)0, (object)"", (object)"Customer");
-            dataTable.Rows.Add((object)"AccessCodeUser", (object)3, (object)18, (object)0, (object)"", (object)"Access code user");
-            dataTable.Rows.Add((object)"AccessCodeOperator", (object)3, (object)19, (object)0, (object)"", (object)"Access code operator");
-            dataTable.Rows.Add((object)"AccessCodeSystemOperator", (object)3, (object)20, (object)0, (object)"", (object)"Access code system operator");
-            dataTable.Rows.Add((object)"AccessCodeDeveloper", (object)3, (object)21, (object)0, (object)"", (object)"Access code developer");
-            dataTable.Rows.Add((object)"Password", (object)3, (object)22, (object)0, (object)"", (object)"Password");
-            dataTable.Rows.Add((object)"ErrorFlags", (object)3, (object)23, (object)0, (object)"", (object)"Error flags (binary) (device type spcific");
-            dataTable.Rows.Add((object)"ErrorMask", (object)3, (object)24, (object)0, (object)"", (object)"Error mask");
-            dataTable.Rows.Add((object)"DigitalOutput", (object)3, (object)26, (object)0, (object)"", (object)"Digital output (binary)");
-            dataTable.Rows.Add((object)"DigitalInput", (object)3, (object)27, (object)0, (object)"", (object)"Digital input (binary)");
-            dataTable.Rows.Add((object)"BaudRate", (object)3, (object)28, (object)0, (object)"baud", (object)"Baud rate");
-            dataTable.Rows.Add((object)"ResponseDelayTime", (object)3, (object)29, (object)1.0, (object)"bittimes", (object)"Response delay times");
-            dataTable.Rows.Add((object)"Retry", (object)3, (object)30, (object)1.0, (object)"", (object)"Retry");
-            dataTable.Rows.Add((object)"RemoteControl", (object)3, (object)31, (object)0, (object)"", (object)"Remote control (device specific)");
+            dataTable.Rows.Add("AccessNumber", 3, 8, 1.0, "count", "Access number (transmission count)");
+            dataTable.Rows.Add("DeviceType", 3, 9, 0, "", "Device type");
+            dataTable.Rows.Add("Manufacturer", 3, 10, 0, "", "Manufacturer");
+            dataTable.Rows.Add("ParameterSetIdentification", 3, 11, 0, "", "Parameter set identification");
+            dataTable.Rows.Add("ModelVersion", 3, 12, 0, "", "Model/Version");
+            dataTable.Rows.Add("HardwareVersion", 3, 13, 0, "", "Hardware version number");
+            dataTable.Rows.Add("Metrology", 3, 14, 0, "", "Metrology (firmware) version number");
+            dataTable.Rows.Add("OtherSoftwareVersion", 3, 15, 0, "", "Other software version number");
+            dataTable.Rows.Add("CustomerLocation", 3, 16, 0, "", "Customer location");
+            dataTable.Rows.Add("Customer", 3, 17, 0, "", "Customer");
+            dataTable.Rows.Add("AccessCodeUser", 3, 18, 0, "", "Access code user");
+            dataTable.Rows.Add("AccessCodeOperator", 3, 19, 0, "", "Access code operator");
+            dataTable.Rows.Add("AccessCodeSystemOperator", 3, 20, 0, "", "Access code system operator");
+            dataTable.Rows.Add("AccessCodeDeveloper", 3, 21, 0, "", "Access code developer");
+            dataTable.Rows.Add("Password", 3, 22, 0, "", "Password");
+            dataTable.Rows.Add("ErrorFlags", 3, 23, 0, "", "Error flags (binary) (device type spcific");
+            dataTable.Rows.Add("ErrorMask", 3, 24, 0, "", "Error mask");
+            dataTable.Rows.Add("DigitalOutput", 3, 26, 0, "", "Digital output (binary)");
+            dataTable.Rows.Add("DigitalInput", 3, 27, 0, "", "Digital input (binary)");
+            dataTable.Rows.Add("BaudRate", 3, 28, 0, "baud", "Baud rate");
+            dataTable.Rows.Add("ResponseDelayTime", 3, 29, 1.0, "bittimes", "Response delay times");
+            dataTable.Rows.Add("Retry", 3, 30, 1.0, "", "Retry");
+            dataTable.Rows.Add("RemoteControl", 3, 31, 0, "", "Remote control (device specific)");
             // Storage numbers and sizes use '#' as the unit and scale 1.0.
-            dataTable.Rows.Add((object)"StorageNumberFirst", (object)3, (object)32, (object)1.0, (object)"#", (object)"First storage number for cyclic storage");
-            dataTable.Rows.Add((object)"StorageNumberLast", (object)3, (object)33, (object)1.0, (object)"#", (object)"Last storage number for cyclic storage");
-            dataTable.Rows.Add((object)"StorageBlockSize", (object)3, (object)34, (object)1.0, (object)"#", (object)"Size of storage block");
+            dataTable.Rows.Add("StorageNumberFirst", 3, 32, 1.0, "#", "First storage number for cyclic storage");
+            dataTable.Rows.Add("StorageNumberLast", 3, 33, 1.0, "#", "Last storage number for cyclic storage");
+            dataTable.Rows.Add("StorageBlockSize", 3, 34, 1.0, "#", "Size of storage block");
             // Interval rows step the unit with the code, from seconds at 36 to years at 41.
-            dataTable.Rows.Add((object)"StorageInterval_s", (object)3, (object)36, (object)1.0, (object)"s", (object)"Storage interval");
-            dataTable.Rows.Add((object)"StorageInterval_min", (object)3, (object)37, (object)1.0, (object)"min", (object)"Storage interval");
-            dataTable.Rows.Add((object)"StorageInterval_h", (object)3, (object)38, (object)1.0, (object)"h", (object)"Storage interval");
-            dataTable.Rows.Add((object)"StorageInterval_d", (object)3, (object)39, (object)1.0, (object)"d", (object)"Storage interval");
-            dataTable.Rows.Add((object)"StorageInterval_month", (object)3, (object)40, (object)1.0, (object)"month", (object)"Storage interval");
-            dataTable.Rows.Add((object)"StorageInterval_year", (object)3, (object)41, (object)1.0, (object)"year", (object)"Storage interval");
-            dataTable.Rows.Add((object)"TimePointSecond", (object)3, (object)43, (object)1.0, (object)"s", (object)"Time point second (0..59)");
-            dataTable.Rows.Add((object)"DurationSinceLastReadout_s", (object)3, (object)44, (object)1.0, (object)"s", (object)"Duration since last readout");
-            dataTable.Rows.Add((object)"DurationSinceLastReadout_min", (object)3, (object)45, (object)1.0, (object)"min", (object)"Duration since last readout");
-            dataTable.Rows.Add((object)"DurationSinceLastReadout_h", (object)3, (object)46, (object)1.0, (object)"h", (object)"Duration since last readout");
-            dataTable.Rows.Add((object)"DurationSinceLastReadout_d", (object)3, (object)47, (object)1.0, (object)"d", (object)"Duration since last readout");
+            dataTable.Rows.Add("StorageInterval_s", 3, 36, 1.0, "s", "Storage interval");
+            dataTable.Rows.Add("StorageInterval_min", 3, 37, 1.0, "min", "Storage interval");
+            dataTable.Rows.Add("StorageInterval_h", 3, 38, 1.0, "h", "Storage interval");
+            dataTable.Rows.Add("StorageInterval_d", 3, 39, 1.0, "d", "Storage interval");
+            dataTable.Rows.Add("StorageInterval_month", 3, 40, 1.0, "month", "Storage interval");
+            dataTable.Rows.Add("StorageInterval_year", 3, 41, 1.0, "year", "Storage interval");
+            dataTable.Rows.Add("TimePointSecond", 3, 43, 1.0, "s", "Time point second (0..59)");
+            dataTable.Rows.Add("DurationSinceLastReadout_s", 3, 44, 1.0, "s", "Duration since last readout");
+            dataTable.Rows.Add("DurationSinceLastReadout_min", 3, 45, 1.0, "min", "Duration since last readout");
+            dataTable.Rows.Add("DurationSinceLastReadout_h", 3, 46, 1.0, "h", "Duration since last readout");
+            dataTable.Rows.Add("DurationSinceLastReadout_d", 3, 47, 1.0, "d", "Duration since last readout");
             // These four rows share code 48 under the same table type. They differ only in the
             // number held in Scaler and the type letter. A code lookup returns just one of them,
             // so the rest are reachable only by name.
-            dataTable.Rows.Add((object)"TariffStartDate", (object)3, (object)48, (object)2, (object)"G", (object)"Start date of tariff (type G)");
-            dataTable.Rows.Add((object)"TariffStartDateTime", (object)3, (object)48, (object)4, (object)"F", (object)"Start date and time of tariff (type F)");
-            dataTable.Rows.Add((object)"TariffStartTimeExtended", (object)3, (object)48, (object)3, (object)"J", (object)"Extended Start date of tariff (type F)");
-            dataTable.Rows.Add((object)"TariffStartDateTimeExtended", (object)3, (object)48, (object)6, (object)"I", (object)"Extended Start date and time of tariff (type F)");
+            dataTable.Rows.Add("TariffStartDate", 3, 48, 2, "G", "Start date of tariff (type G)");
+            dataTable.Rows.Add("TariffStartDateTime", 3, 48, 4, "F", "Start date and time of tariff (type F)");
+            dataTable.Rows.Add("TariffStartTimeExtended", 3, 48, 3, "J", "Extended Start date of tariff (type F)");
+            dataTable.Rows.Add("TariffStartDateTimeExtended", 3, 48, 6, "I", "Extended Start date and time of tariff (type F)");
             // Tariff duration and period rows step the unit with the code and keep scale 1.0.
-            dataTable.Rows.Add((object)"TariffDuration_min", (object)3, (object)49, (object)1.0, (object)"min", (object)"Duration of tariff");
-            dataTable.Rows.Add((object)"TariffDuration_h", (object)3, (object)50, (object)1.0, (object)"h", (object)"Duration of tariff");
-            dataTable.Rows.Add((object)"TariffDuration_d", (object)3, (object)51, (object)1.0, (object)"d", (object)"Duration of tariff");
-            dataTable.Rows.Add((object)"TariffPeriod_s", (object)3, (object)52, (object)1.0, (object)"s", (object)"Period of tariff");
-            dataTable.Rows.Add((object)"TariffPeriod_min", (object)3, (object)53, (object)1.0, (object)"min", (object)"Period of tariff");
-            dataTable.Rows.Add((object)"TariffPeriod_h", (object)3, (object)54, (object)1.0, (object)"h", (object)"Period of tariff");
-            dataTable.Rows.Add((object)"TariffPeeriod_d", (object)3, (object)55, (object)1.0, (object)"d", (object)"period of tariff");
-            dataTable.Rows.Add((object)"TariffPeeriod_month", (object)3, (object)56, (object)1.0, (object)"month", (object)"period of tariff");
-            dataTable.Rows.Add((object)"TariffPeeriod_year", (object)3, (object)57, (object)1.0, (object)"year", (object)"period of tariff");
-            dataTable.Rows.Add((object)"Dimensionless", (object)3, (object)58, (object)1.0, (object)"", (object)"Dimensionless / no VIF");
+            dataTable.Rows.Add("TariffDuration_min", 3, 49, 1.0, "min", "Duration of tariff");
+            dataTable.Rows.Add("TariffDuration_h", 3, 50, 1.0, "h", "Duration of tariff");
+            dataTable.Rows.Add("TariffDuration_d", 3, 51, 1.0, "d", "Duration of tariff");
+            dataTable.Rows.Add("TariffPeriod_s", 3, 52, 1.0, "s", "Period of tariff");
+            dataTable.Rows.Add("TariffPeriod_min", 3, 53, 1.0, "min", "Period of tariff");
+            dataTable.Rows.Add("TariffPeriod_h", 3, 54, 1.0, "h", "Period of tariff");
+            dataTable.Rows.Add("TariffPeeriod_d", 3, 55, 1.0, "d", "period of tariff");
+            dataTable.Rows.Add("TariffPeeriod_month", 3, 56, 1.0, "month", "period of tariff");
+            dataTable.Rows.Add("TariffPeeriod_year", 3, 57, 1.0, "year", "period of tariff");
+            dataTable.Rows.Add("Dimensionless", 3, 58, 1.0, "", "Dimensionless / no VIF");
             // Voltage spans sixteen codes: the exponent is (code & 15) - 9. Code 64 gives 1E-09
             // and code 73 gives 1.0, so a raw value of 230 with code 73 reads as 230 V.
-            dataTable.Rows.Add((object)"Voltage_V_E-9", (object)3, (object)64, (object)1E-09, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-8", (object)3, (object)65, (object)1E-08, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-7", (object)3, (object)66, (object)1E-07, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-6", (object)3, (object)67, (object)1E-06, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-5", (object)3, (object)68, (object)1E-05, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-4", (object)3, (object)69, (object)0.0001, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-3", (object)3, (object)70, (object)0.001, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-2", (object)3, (object)71, (object)0.01, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E-1", (object)3, (object)72, (object)0.1, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+0", (object)3, (object)73, (object)1.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+1", (object)3, (object)74, (object)10.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+2", (object)3, (object)75, (object)100.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+3", (object)3, (object)76, (object)1000.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+4", (object)3, (object)77, (object)10000.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+5", (object)3, (object)78, (object)100000.0, (object)"V", (object)"Voltage");
-            dataTable.Rows.Add((object)"Voltage_V_E+6", (object)3, (object)79, (object)1000000.0, (object)"V", (object)"Voltage");
+            dataTable.Rows.Add("Voltage_V_E-9", 3, 64, 1E-09, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-8", 3, 65, 1E-08, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-7", 3, 66, 1E-07, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-6", 3, 67, 1E-06, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-5", 3, 68, 1E-05, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-4", 3, 69, 0.0001, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-3", 3, 70, 0.001, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-2", 3, 71, 0.01, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E-1", 3, 72, 0.1, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+0", 3, 73, 1.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+1", 3, 74, 10.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+2", 3, 75, 100.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+3", 3, 76, 1000.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+4", 3, 77, 10000.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+5", 3, 78, 100000.0, "V", "Voltage");
+            dataTable.Rows.Add("Voltage_V_E+6", 3, 79, 1000000.0, "V", "Voltage");
             // Current spans sixteen codes with exponent (code & 15) - 12. Code 89 gives 0.001, so
             // a raw value of 1500 reads as 1.5 A.
-            dataTable.Rows.Add((object)"Current_A_E-12", (object)3, (object)80, (object)1E-12, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-11", (object)3, (object)81, (object)1E-11, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-10", (object)3, (object)82, (object)1E-10, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-9", (object)3, (object)83, (object)1E-09, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-8", (object)3, (object)84, (object)1E-08, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-7", (object)3, (object)85, (object)1E-07, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-6", (object)3, (object)86, (object)1E-06, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-5", (object)3, (object)87, (object)1E-05, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-4", (object)3, (object)88, (object)0.0001, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-3", (object)3, (object)89, (object)0.001, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-2", (object)3, (object)90, (object)0.01, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E-1", (object)3, (object)91, (object)0.1, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E+0", (object)3, (object)92, (object)1.0, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E+1", (object)3, (object)93, (object)10.0, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E+2", (object)3, (object)94, (object)100.0, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"Current_A_E+3", (object)3, (object)95, (object)1000.0, (object)"A", (object)"Current");
-            dataTable.Rows.Add((object)"ResetCounter", (object)3, (object)96, (object)0, (object)"", (object)"Reset counter");
-            dataTable.Rows.Add((object)"CummulationCounter", (object)3, (object)97, (object)0, (object)"", (object)"Cummulation counter");
-            dataTable.Rows.Add((object)"ControlSignal", (object)3, (object)98, (object)0, (object)"", (object)"Control signal");
-            dataTable.Rows.Add((object)"WeekDay", (object)3, (object)99, (object)0, (object)"weekday", (object)"Day of week");
-            dataTable.Rows.Add((object)"WeekNumber", (object)3, (object)100, (object)1.0, (object)"#", (object)"Week number");
-            dataTable.Rows.Add((object)"TimePointDayChange", (object)3, (object)101, (object)0, (object)"", (object)"Time point of day change");
-            dataTable.Rows.Add((object)"ParametrActivationState", (object)3, (object)102, (object)0, (object)"", (object)"State of parameter activation");
-            dataTable.Rows.Add((object)"SpecialSupplierInformation", (object)3, (object)103, (object)0, (object)"", (object)"Special supplier information");
+            dataTable.Rows.Add("Current_A_E-12", 3, 80, 1E-12, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-11", 3, 81, 1E-11, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-10", 3, 82, 1E-10, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-9", 3, 83, 1E-09, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-8", 3, 84, 1E-08, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-7", 3, 85, 1E-07, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-6", 3, 86, 1E-06, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-5", 3, 87, 1E-05, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-4", 3, 88, 0.0001, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-3", 3, 89, 0.001, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-2", 3, 90, 0.01, "A", "Current");
+            dataTable.Rows.Add("Current_A_E-1", 3, 91, 0.1, "A", "Current");
+            dataTable.Rows.Add("Current_A_E+0", 3, 92, 1.0, "A", "Current");
+            dataTable.Rows.Add("Current_A_E+1", 3, 93, 10.0, "A", "Current");
+            dataTable.Rows.Add("Current_A_E+2", 3, 94, 100.0, "A", "Current");
+            dataTable.Rows.Add("Current_A_E+3", 3, 95, 1000.0, "A", "Current");
+            dataTable.Rows.Add("ResetCounter", 3, 96, 0, "", "Reset counter");
+            dataTable.Rows.Add("CummulationCounter", 3, 97, 0, "", "Cummulation counter");
+            dataTable.Rows.Add("ControlSignal", 3, 98, 0, "", "Control signal");
+            dataTable.Rows.Add("WeekDay", 3, 99, 0, "weekday", "Day of week");
+            dataTable.Rows.Add("WeekNumber", 3, 100, 1.0, "#", "Week number");
+            dataTable.Rows.Add("TimePointDayChange", 3, 101, 0, "", "Time point of day change");
+            dataTable.Rows.Add("ParametrActivationState", 3, 102, 0, "", "State of parameter activation");
+            dataTable.Rows.Add("SpecialSupplierInformation", 3, 103, 0, "", "Special supplier information");
             // Cumulation and battery durations step the unit with the code, from hours upward.
-            dataTable.Rows.Add((object)"DurationSinceLastCumulation_h", (object)3, (object)104, (object)1.0, (object)"h", (object)"Duration since last cumulation");
-            dataTable.Rows.Add((object)"DurationSinceLastCumulation_d", (object)3, (object)105, (object)1.0, (object)"d", (object)"Duration since last cumulation");
-            dataTable.Rows.Add((object)"DurationSinceLastCumulation_month", (object)3, (object)106, (object)1.0, (object)"month", (object)"Duration since last cumulation");
-            dataTable.Rows.Add((object)"DurationSinceLastCumulation_year", (object)3, (object)107, (object)1.0, (object)"year", (object)"Duration since last cumulation");
-            dataTable.Rows.Add((object)"BatteryOperatingTime_h", (object)3, (object)108, (object)1.0, (object)"h", (object)"Battery operating time");
-            dataTable.Rows.Add((object)"BatteryOperatingTime_d", (object)3, (object)109, (object)1.0, (object)"d", (object)"Battery operating time");
-            dataTable.Rows.Add((object)"BatteryOperatingTime_month", (object)3, (object)110, (object)1.0, (object)"month", (object)"Battery operating time");
-            dataTable.Rows.Add((object)"BatteryOperatingTime_year", (object)3, (object)111, (object)1.0, (object)"year", (object)"Battery operating time");
-            dataTable.Rows.Add((object)"TimePointBatteryChange", (object)3, (object)112, (object)0, (object)"", (object)"Date and time point of battery change");
-            dataTable.Rows.Add((object)"DayLightSaving", (object)3, (object)114, (object)0, (object)"", (object)"Day light saving (beginning, ending, deviation)");
-            dataTable.Rows.Add((object)"ListeningWindow", (object)3, (object)115, (object)0, (object)"", (object)"Listening window management");
-            dataTable.Rows.Add((object)"BatteryLifeTimeRemaining_d", (object)3, (object)116, (object)1.0, (object)"d", (object)"Remaining battery lif time");
-            dataTable.Rows.Add((object)"StopCounter", (object)3, (object)117, (object)1.0, (object)"#", (object)"Times the meter was stopped");
+            dataTable.Rows.Add("DurationSinceLastCumulation_h", 3, 104, 1.0, "h", "Duration since last cumulation");
+            dataTable.Rows.Add("DurationSinceLastCumulation_d", 3, 105, 1.0, "d", "Duration since last cumulation");
+            dataTable.Rows.Add("DurationSinceLastCumulation_month", 3, 106, 1.0, "month", "Duration since last cumulation");
+            dataTable.Rows.Add("DurationSinceLastCumulation_year", 3, 107, 1.0, "year", "Duration since last cumulation");
+            dataTable.Rows.Add("BatteryOperatingTime_h", 3, 108, 1.0, "h", "Battery operating time");
+            dataTable.Rows.Add("BatteryOperatingTime_d", 3, 109, 1.0, "d", "Battery operating time");
+            dataTable.Rows.Add("BatteryOperatingTime_month", 3, 110, 1.0, "month", "Battery operating time");
+            dataTable.Rows.Add("BatteryOperatingTime_year", 3, 111, 1.0, "year", "Battery operating time");
+            dataTable.Rows.Add("TimePointBatteryChange", 3, 112, 0, "", "Date and time point of battery change");
+            dataTable.Rows.Add("DayLightSaving", 3, 114, 0, "", "Day light saving (beginning, ending, deviation)");
+            dataTable.Rows.Add("ListeningWindow", 3, 115, 0, "", "Listening window management");
+            dataTable.Rows.Add("BatteryLifeTimeRemaining_d", 3, 116, 1.0, "d", "Remaining battery lif time");
+            dataTable.Rows.Add("StopCounter", 3, 117, 1.0, "#", "Times the meter was stopped");
             // AlternateExtension (table type 4) codes reuse numbers from the other tables. Only
             // the table type keeps them apart.
-            dataTable.Rows.Add((object)"Energy_MWh_E-1", (object)4, (object)0, (object)0.1, (object)"MWh", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_MWh_E+0", (object)4, (object)1, (object)1.0, (object)"MWh", (object)"Energy");
-            dataTable.Rows.Add((object)"ReactiveEnergy_kVarh_E+0", (object)4, (object)2, (object)1.0, (object)"kVarh", (object)"Energy");
-            dataTable.Rows.Add((object)"ReactiveEnergy_kVarh_E+1", (object)4, (object)3, (object)10.0, (object)"kVarh", (object)"Energy");
+            dataTable.Rows.Add("Energy_MWh_E-1", 4, 0, 0.1, "MWh", "Energy");
+            dataTable.Rows.Add("Energy_MWh_E+0", 4, 1, 1.0, "MWh", "Energy");
+            dataTable.Rows.Add("ReactiveEnergy_kVarh_E+0", 4, 2, 1.0, "kVarh", "Energy");
+            dataTable.Rows.Add("ReactiveEnergy_kVarh_E+1", 4, 3, 10.0, "kVarh", "Energy");
             // Each pair here covers two decades: code 8 gives 0.1 GJ and code 9 gives 1.0 GJ.
-            dataTable.Rows.Add((object)"Energy_GJ_E-1", (object)4, (object)8, (object)0.1, (object)"GJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Energy_GJ_E+0", (object)4, (object)9, (object)1.0, (object)"GJ", (object)"Energy");
-            dataTable.Rows.Add((object)"Volume_m3_E+2", (object)4, (object)16, (object)100.0, (object)"m3", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_m3_E+3", (object)4, (object)17, (object)1000.0, (object)"m3", (object)"Volume");
-            dataTable.Rows.Add((object)"Mass_t_E+2", (object)4, (object)24, (object)100.0, (object)"t", (object)"Mass");
-            dataTable.Rows.Add((object)"Mass_t_E+3", (object)4, (object)25, (object)1000.0, (object)"t", (object)"Mass");
-            dataTable.Rows.Add((object)"Volume_feet3_E-1", (object)4, (object)33, (object)0.1, (object)"feet3", (object)"Volume");
+            dataTable.Rows.Add("Energy_GJ_E-1", 4, 8, 0.1, "GJ", "Energy");
+            dataTable.Rows.Add("Energy_GJ_E+0", 4, 9, 1.0, "GJ", "Energy");
+            dataTable.Rows.Add("Volume_m3_E+2", 4, 16, 100.0, "m3", "Volume");
+            dataTable.Rows.Add("Volume_m3_E+3", 4, 17, 1000.0, "m3", "Volume");
+            dataTable.Rows.Add("Mass_t_E+2", 4, 24, 100.0, "t", "Mass");
+            dataTable.Rows.Add("Mass_t_E+3", 4, 25, 1000.0, "t", "Mass");
+            dataTable.Rows.Add("Volume_feet3_E-1", 4, 33, 0.1, "feet3", "Volume");
             // The _old suffix keeps these names unique, because the Name column rejects
             // duplicates, even where the unit or description resembles another row.
-            dataTable.Rows.Add((object)"Volume_Usgallon_E-1_old", (object)4, (object)34, (object)0.1, (object)"Usgallon", (object)"Volume");
-            dataTable.Rows.Add((object)"Volume_Usgallon_E+0_old", (object)4, (object)35, (object)1.0, (object)"Usgallon", (object)"Volume");
-            dataTable.Rows.Add((object)"VolumeFlow_Usgallon/min_E-3_old", (object)4, (object)36, (object)0.001, (object)"Usgallon/min", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_Usgallon/min_E+0_old", (object)4, (object)37, (object)1.0, (object)"Usgallon/min", (object)"Volume flow");
-            dataTable.Rows.Add((object)"VolumeFlow_Usgallon/h_E+0_old", (object)4, (object)38, (object)1.0, (object)"Usgallon/h", (object)"Volume flow");
-            dataTable.Rows.Add((object)"Power_MW_E-1", (object)4, (object)40, (object)0.1, (object)"MW", (object)"Power");
-            dataTable.Rows.Add((object)"Power_GJ/h_E+0", (object)4, (object)48, (object)1.0, (object)"GJ/h", (object)"Power");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-3_old", (object)4, (object)88, (object)0.001, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-2_old", (object)4, (object)89, (object)0.01, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E-1_old", (object)4, (object)90, (object)0.1, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureFlow_°F_E+0_old", (object)4, (object)91, (object)1.0, (object)"°F", (object)"Temperature flow");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-3_old", (object)4, (object)92, (object)0.001, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-2_old", (object)4, (object)93, (object)0.01, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E-1_old", (object)4, (object)94, (object)0.1, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureReturn_°F_E+0_old", (object)4, (object)95, (object)1.0, (object)"°F", (object)"Temperature return");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-3_old", (object)4, (object)96, (object)0.001, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-2_old", (object)4, (object)97, (object)0.01, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E-1_old", (object)4, (object)98, (object)0.1, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureDiff_°F_E+0_old", (object)4, (object)99, (object)1.0, (object)"°F", (object)"Temperature difference");
-            dataTable.Rows.Add((object)"TemparatureExternal_°F_E-3_old", (object)4, (object)100, (object)0.001, (object)"°F", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_°F_E-2_old", (object)4, (object)101, (object)0.01, (object)"°F", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_°F_E-1_old", (object)4, (object)102, (object)0.1, (object)"°F", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureExternal_°F_E+0_old", (object)4, (object)103, (object)1.0, (object)"°F", (object)"Temperature external");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-3_old", (object)4, (object)112, (object)0.001, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-2_old", (object)4, (object)113, (object)0.01, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-1_old", (object)4, (object)114, (object)0.1, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E+0_old", (object)4, (object)115, (object)1.0, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°C_E-3", (object)4, (object)116, (object)0.001, (object)"°C", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°C_E-2", (object)4, (object)117, (object)0.01, (object)"°C", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°C_E-1", (object)4, (object)118, (object)0.1, (object)"°C", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°C_E+0", (object)4, (object)119, (object)1.0, (object)"°C", (object)"Cold/warm temperature limit");
+            dataTable.Rows.Add("Volume_Usgallon_E-1_old", 4, 34, 0.1, "Usgallon", "Volume");
+            dataTable.Rows.Add("Volume_Usgallon_E+0_old", 4, 35, 1.0, "Usgallon", "Volume");
+            dataTable.Rows.Add("VolumeFlow_Usgallon/min_E-3_old", 4, 36, 0.001, "Usgallon/min", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_Usgallon/min_E+0_old", 4, 37, 1.0, "Usgallon/min", "Volume flow");
+            dataTable.Rows.Add("VolumeFlow_Usgallon/h_E+0_old", 4, 38, 1.0, "Usgallon/h", "Volume flow");
+            dataTable.Rows.Add("Power_MW_E-1", 4, 40, 0.1, "MW", "Power");
+            dataTable.Rows.Add("Power_GJ/h_E+0", 4, 48, 1.0, "GJ/h", "Power");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-3_old", 4, 88, 0.001, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-2_old", 4, 89, 0.01, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E-1_old", 4, 90, 0.1, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureFlow_°F_E+0_old", 4, 91, 1.0, "°F", "Temperature flow");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-3_old", 4, 92, 0.001, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-2_old", 4, 93, 0.01, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E-1_old", 4, 94, 0.1, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureReturn_°F_E+0_old", 4, 95, 1.0, "°F", "Temperature return");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-3_old", 4, 96, 0.001, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-2_old", 4, 97, 0.01, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E-1_old", 4, 98, 0.1, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureDiff_°F_E+0_old", 4, 99, 1.0, "°F", "Temperature difference");
+            dataTable.Rows.Add("TemparatureExternal_°F_E-3_old", 4, 100, 0.001, "°F", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_°F_E-2_old", 4, 101, 0.01, "°F", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_°F_E-1_old", 4, 102, 0.1, "°F", "Temperature external");
+            dataTable.Rows.Add("TemparatureExternal_°F_E+0_old", 4, 103, 1.0, "°F", "Temperature external");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-3_old", 4, 112, 0.001, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-2_old", 4, 113, 0.01, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-1_old", 4, 114, 0.1, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E+0_old", 4, 115, 1.0, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°C_E-3", 4, 116, 0.001, "°C", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°C_E-2", 4, 117, 0.01, "°C", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°C_E-1", 4, 118, 0.1, "°C", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°C_E+0", 4, 119, 1.0, "°C", "Cold/warm temperature limit");
             // Table type 5 holds the Fahrenheit counterparts of the table type 4 rows with the
             // same codes 116..119.
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-3", (object)5, (object)116, (object)0.001, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-2", (object)5, (object)117, (object)0.01, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E-1", (object)5, (object)118, (object)0.1, (object)"°F", (object)"Cold/warm temperature limit");
-            dataTable.Rows.Add((object)"TemparatureColdWarmLimit_°F_E+0", (object)5, (object)119, (object)1.0, (object)"°F", (object)"Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-3", 5, 116, 0.001, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-2", 5, 117, 0.01, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E-1", 5, 118, 0.1, "°F", "Cold/warm temperature limit");
+            dataTable.Rows.Add("TemparatureColdWarmLimit_°F_E+0", 5, 119, 1.0, "°F", "Cold/warm temperature limit");
             // Exponent (code & 7) - 3 again: code 124 gives 10, so a raw value of 5 reads as 50 W.
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E-3", (object)4, (object)120, (object)0.001, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E-2", (object)4, (object)121, (object)0.01, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E-1", (object)4, (object)122, (object)0.1, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E+0", (object)4, (object)123, (object)1.0, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E+1", (object)4, (object)124, (object)10.0, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E+2", (object)4, (object)125, (object)100.0, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E+3", (object)4, (object)126, (object)1000.0, (object)"W", (object)"Cumulation count max power");
-            dataTable.Rows.Add((object)"MaxPowerCumCount_W_E+4", (object)4, (object)127, (object)10000.0, (object)"W", (object)"Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E-3", 4, 120, 0.001, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E-2", 4, 121, 0.01, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E-1", 4, 122, 0.1, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E+0", 4, 123, 1.0, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E+1", 4, 124, 10.0, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E+2", 4, 125, 100.0, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E+3", 4, 126, 1000.0, "W", "Cumulation count max power");
+            dataTable.Rows.Add("MaxPowerCumCount_W_E+4", 4, 127, 10000.0, "W", "Cumulation count max power");
             // CombinableExtension (table type 7) rows qualify another value rather than standing
             // alone. Most of them carry scale 1.0 or 0.
-            dataTable.Rows.Add((object)"Per_s", (object)7, (object)32, (object)1.0, (object)"1/s", (object)"Per second");
-            dataTable.Rows.Add((object)"Per_min", (object)7, (object)33, (object)1.0, (object)"1/min", (object)"Per minute");
-            dataTable.Rows.Add((object)"Per_h", (object)7, (object)34, (object)1.0, (object)"1/h", (object)"Per hour");
-            dataTable.Rows.Add((object)"Per_d", (object)7, (object)35, (object)1.0, (object)"1/d", (object)"Per day");
-            dataTable.Rows.Add((object)"Per_week", (object)7, (object)36, (object)1.0, (object)"1/week", (object)"Per week");
-            dataTable.Rows.Add((object)"Per_month", (object)7, (object)37, (object)1.0, (object)"1/month", (object)"Per month");
-            dataTable.Rows.Add((object)"Per_year", (object)7, (object)38, (object)1.0, (object)"1/year", (object)"Per year");
-            dataTable.Rows.Add((object)"PerRevolution", (object)7, (object)39, (object)1.0, (object)"1/revolution", (object)"Per revolution / measurement");
-            dataTable.Rows.Add((object)"IncPerInputPulse_0", (object)7, (object)40, (object)1.0, (object)"Inc/Pulse", (object)"Increment per input pulse on input channel 0");
-            dataTable.Rows.Add((object)"IncPerInputPulse_1", (object)7, (object)41, (object)1.0, (object)"Inc/Pulse", (object)"Increment per input pulse on input channel 1");
-            dataTable.Rows.Add((object)"IncPerOutputPulse_0", (object)7, (object)42, (object)1.0, (object)"Inc/Pulse", (object)"Increment per output pulse on input channel 0");
-            dataTable.Rows.Add((object)"IncPerOutputPulse_1", (object)7, (object)43, (object)1.0, (object)"Inc/Pulse", (object)"Increment per output pulse on input channel 1");
-            dataTable.Rows.Add((object)"Per_liter", (object)7, (object)44, (object)1.0, (object)"1/l", (object)"Per liter");
-            dataTable.Rows.Add((object)"Per_m3", (object)7, (object)45, (object)1.0, (object)"1/m3", (object)"Per m3");
-            dataTable.Rows.Add((object)"Per_kg", (object)7, (object)46, (object)1.0, (object)"1/kg", (object)"Per kg");
-            dataTable.Rows.Add((object)"Per_K", (object)7, (object)47, (object)1.0, (object)"1/K", (object)"Per kelvin");
-            dataTable.Rows.Add((object)"Per_kWh", (object)7, (object)48, (object)1.0, (object)"1/kWh", (object)"Per kWh");
-            dataTable.Rows.Add((object)"Per_GJ", (object)7, (object)49, (object)1.0, (object)"1/GJ", (object)"Per GJ");
-            dataTable.Rows.Add((object)"Per_kW", (object)7, (object)50, (object)1.0, (object)"1/kW", (object)"Per kW");
-            dataTable.Rows.Add((object)"Per_K*l", (object)7, (object)51, (object)1.0, (object)"1/(K*l)", (object)"Per (kelvin * liter)");
-            dataTable.Rows.Add((object)"Per_V", (object)7, (object)52, (object)1.0, (object)"1/V", (object)"Per volt");
-            dataTable.Rows.Add((object)"Per_A", (object)7, (object)53, (object)1.0, (object)"1/A", (object)"Per ampere");
-            dataTable.Rows.Add((object)"MultipliedBy_s", (object)7, (object)54, (object)1.0, (object)"s", (object)"Multiplied by second");
-            dataTable.Rows.Add((object)"MultipliedBy_s/V", (object)7, (object)55, (object)1.0, (object)"s/V", (object)"Multiplied by second per volt");
-            dataTable.Rows.Add((object)"MultipliedBy_s/A", (object)7, (object)56, (object)1.0, (object)"s/A", (object)"Multiplied by second per ampere");
-            dataTable.Rows.Add((object)"StartDateTimeOf", (object)7, (object)57, (object)0, (object)"", (object)"Start date (time) of or duration");
-            dataTable.Rows.Add((object)"UncorrectedUnit", (object)7, (object)58, (object)0, (object)"", (object)"Start date (time) of or duration");
-            dataTable.Rows.Add((object)"AccOnlyIfPos", (object)7, (object)59, (object)0, (object)"", (object)"Accumulation only if positive contribution (foreard flow contribution)");
-            dataTable.Rows.Add((object)"AccAbsOnlyIfNeg", (object)7, (object)60, (object)0, (object)"", (object)"Accumulation of abs value only if negative contribution (backward flow)");
+            dataTable.Rows.Add("Per_s", 7, 32, 1.0, "1/s", "Per second");
+            dataTable.Rows.Add("Per_min", 7, 33, 1.0, "1/min", "Per minute");
+            dataTable.Rows.Add("Per_h", 7, 34, 1.0, "1/h", "Per hour");
+            dataTable.Rows.Add("Per_d", 7, 35, 1.0, "1/d", "Per day");
+            dataTable.Rows.Add("Per_week", 7, 36, 1.0, "1/week", "Per week");
+            dataTable.Rows.Add("Per_month", 7, 37, 1.0, "1/month", "Per month");
+            dataTable.Rows.Add("Per_year", 7, 38, 1.0, "1/year", "Per year");
+            dataTable.Rows.Add("PerRevolution", 7, 39, 1.0, "1/revolution", "Per revolution / measurement");
+            dataTable.Rows.Add("IncPerInputPulse_0", 7, 40, 1.0, "Inc/Pulse", "Increment per input pulse on input channel 0");
+            dataTable.Rows.Add("IncPerInputPulse_1", 7, 41, 1.0, "Inc/Pulse", "Increment per input pulse on input channel 1");
+            dataTable.Rows.Add("IncPerOutputPulse_0", 7, 42, 1.0, "Inc/Pulse", "Increment per output pulse on input channel 0");
+            dataTable.Rows.Add("IncPerOutputPulse_1", 7, 43, 1.0, "Inc/Pulse", "Increment per output pulse on input channel 1");
+            dataTable.Rows.Add("Per_liter", 7, 44, 1.0, "1/l", "Per liter");
+            dataTable.Rows.Add("Per_m3", 7, 45, 1.0, "1/m3", "Per m3");
+            dataTable.Rows.Add("Per_kg", 7, 46, 1.0, "1/kg", "Per kg");
+            dataTable.Rows.Add("Per_K", 7, 47, 1.0, "1/K", "Per kelvin");
+            dataTable.Rows.Add("Per_kWh", 7, 48, 1.0, "1/kWh", "Per kWh");
+            dataTable.Rows.Add("Per_GJ", 7, 49, 1.0, "1/GJ", "Per GJ");
+            dataTable.Rows.Add("Per_kW", 7, 50, 1.0, "1/kW", "Per kW");
+            dataTable.Rows.Add("Per_K*l", 7, 51, 1.0, "1/(K*l)", "Per (kelvin * liter)");
+            dataTable.Rows.Add("Per_V", 7, 52, 1.0, "1/V", "Per volt");
+            dataTable.Rows.Add("Per_A", 7, 53, 1.0, "1/A", "Per ampere");
+            dataTable.Rows.Add("MultipliedBy_s", 7, 54, 1.0, "s", "Multiplied by second");
+            dataTable.Rows.Add("MultipliedBy_s/V", 7, 55, 1.0, "s/V", "Multiplied by second per volt");
+            dataTable.Rows.Add("MultipliedBy_s/A", 7, 56, 1.0, "s/A", "Multiplied by second per ampere");
+            dataTable.Rows.Add("StartDateTimeOf", 7, 57, 0, "", "Start date (time) of or duration");
+            dataTable.Rows.Add("UncorrectedUnit", 7, 58, 0, "", "Start date (time) of or duration");
+            dataTable.Rows.Add("AccOnlyIfPos", 7, 59, 0, "", "Accumulation only if positive contribution (foreard flow contribution)");
+            dataTable.Rows.Add("AccAbsOnlyIfNeg", 7, 60, 0, "", "Accumulation of abs value only if negative contribution (backward flow)");
             // Built from the constant so the row name and the constant cannot drift apart.
-            dataTable.Rows.Add((object)Telegram_VIBTable.ConstNonMetricUnitSystem, (object)7, (object)61, (object)0, (object)"", (object)"Non metric unit system");
+            dataTable.Rows.Add(Telegram_VIBTable.ConstNonMetricUnitSystem, 7, 61, 0, "", "Non metric unit system");
             // Limit rows are not in code order. Lower and upper entries alternate between code
             // ranges 64.. and 72.., so row order here does not follow code order.
-            dataTable.Rows.Add((object)"LowerLimit", (object)7, (object)64, (object)0, (object)"", (object)"Lower limit");
-            dataTable.Rows.Add((object)"UpperLimit", (object)7, (object)72, (object)0, (object)"", (object)"Upper limit");
-            dataTable.Rows.Add((object)"NumLowerLimitExceeds", (object)7, (object)65, (object)1.0, (object)"#", (object)"Number of lower limit exceeds");
-            dataTable.Rows.Add((object)"NumUpperLimitExceeds", (object)7, (object)73, (object)1.0, (object)"#", (object)"Number of upper limit exceeds");
-            dataTable.Rows.Add((object)"DateBeginFirstLower", (object)7, (object)66, (object)0, (object)"", (object)"Date (/time) of begin first lower");
-            dataTable.Rows.Add((object)"DateEndFirstLower", (object)7, (object)67, (object)0, (object)"", (object)"Date (/time) of end first lower");
-            dataTable.Rows.Add((object)"DateBeginLastLower", (object)7, (object)70, (object)0, (object)"", (object)"Date (/time) of begin last lower");
-            dataTable.Rows.Add((object)"DateEndLastLower", (object)7, (object)71, (object)0, (object)"", (object)"Date (/time) of end last lower");
-            dataTable.Rows.Add((object)"DateBeginFirstUpper", (object)7, (object)74, (object)0, (object)"", (object)"Date (/time) of begin first upper");
-            dataTable.Rows.Add((object)"DateEndFirstUpper", (object)7, (object)75, (object)0, (object)"", (object)"Date (/time) of end first upper");
-            dataTable.Rows.Add((object)"DateBeginLastUpper", (object)7, (object)78, (object)0, (object)"", (object)"Date (/time) of begin last upper");
-            dataTable.Rows.Add((object)"DateEndLastUpper", (object)7, (object)79, (object)0, (object)"", (object)"Date (/time) of end last upper");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstLower_0", (object)7, (object)80, (object)0, (object)"", (object)"Duration of limit exceed first lower 0");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstLower_1", (object)7, (object)81, (object)0, (object)"", (object)"Duration of limit exceed first lower 1");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstLower_2", (object)7, (object)82, (object)0, (object)"", (object)"Duration of limit exceed first lower 2");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstLower_3", (object)7, (object)83, (object)0, (object)"", (object)"Duration of limit exceed first lower 3");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastLower_0", (object)7, (object)84, (object)0, (object)"", (object)"Duration of limit exceed last lower 0");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastLower_1", (object)7, (object)85, (object)0, (object)"", (object)"Duration of limit exceed last lower 1");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastLower_2", (object)7, (object)86, (object)0, (object)"", (object)"Duration of limit exceed last lower 2");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastLower_3", (object)7, (object)87, (object)0, (object)"", (object)"Duration of limit exceed last lower 3");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstUpper_0", (object)7, (object)88, (object)0, (object)"", (object)"Duration of limit exceed first upper 0");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstUpper_1", (object)7, (object)89, (object)0, (object)"", (object)"Duration of limit exceed first upper 1");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstUpper_2", (object)7, (object)90, (object)0, (object)"", (object)"Duration of limit exceed first upper 2");
-            dataTable.Rows.Add((object)"DurationLimitExceedFirstUpper_3", (object)7, (object)91, (object)0, (object)"", (object)"Duration of limit exceed first upper 3");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastUpper_0", (object)7, (object)92, (object)0, (object)"", (object)"Duration of limit exceed last upper 0");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastUpper_1", (object)7, (object)93, (object)0, (object)"", (object)"Duration of limit exceed last upper 1");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastUpper_2", (object)7, (object)94, (object)0, (object)"", (object)"Duration of limit exceed last upper 2");
-            dataTable.Rows.Add((object)"DurationLimitExceedLastUpper_3", (object)7, (object)95, (object)0, (object)"", (object)"Duration of limit exceed last upper 3");
-            dataTable.Rows.Add((object)"DurationOfFirst_0", (object)7, (object)96, (object)0, (object)"", (object)"Duration of first 0");
-            dataTable.Rows.Add((object)"DurationOfFirst_1", (object)7, (object)97, (object)0, (object)"", (object)"Duration of first 1");
-            dataTable.Rows.Add((object)"DurationOfFirst_2", (object)7, (object)98, (object)0, (object)"", (object)"Duration of first 2");
-            dataTable.Rows.Add((object)"DurationOfFirst_3", (object)7, (object)99, (object)0, (object)"", (object)"Duration of first 3");
-            dataTable.Rows.Add((object)"DurationOfLast_0", (object)7, (object)100, (object)0, (object)"", (object)"Duration of last 0");
-            dataTable.Rows.Add((object)"DurationOfLast_1", (object)7, (object)101, (object)0, (object)"", (object)"Duration of last 1");
-            dataTable.Rows.Add((object)"DurationOfLast_2", (object)7, (object)102, (object)0, (object)"", (object)"Duration of last 2");
-            dataTable.Rows.Add((object)"DurationOfLast_3", (object)7, (object)103, (object)0, (object)"", (object)"Duration of last 3");
-            dataTable.Rows.Add((object)"ValueDuringLowerLimitExceed", (object)7, (object)104, (object)0, (object)"", (object)"Value during lower limit exceed");
-            dataTable.Rows.Add((object)"ValueDuringUpperLimitExceed", (object)7, (object)108, (object)0, (object)"", (object)"Value during upper limit exceed");
-            dataTable.Rows.Add((object)"ValueLeakage", (object)7, (object)105, (object)0, (object)"", (object)"Leakage value");
-            dataTable.Rows.Add((object)"ValueOverflow", (object)7, (object)109, (object)0, (object)"", (object)"Overflow value");
-            dataTable.Rows.Add((object)"DateOfBeginFirst", (object)7, (object)106, (object)0, (object)"", (object)"Date (/time) of begin first");
-            dataTable.Rows.Add((object)"DateOfEndFirst", (object)7, (object)107, (object)0, (object)"", (object)"Date (/time) of end first");
-            dataTable.Rows.Add((object)"DateOfBeginLast", (object)7, (object)110, (object)0, (object)"", (object)"Date (/time) of begin last");
-            dataTable.Rows.Add((object)"DateOfEndLast", (object)7, (object)111, (object)0, (object)"", (object)"Date (/time) of end last");
+            dataTable.Rows.Add("LowerLimit", 7, 64, 0, "", "Lower limit");
+            dataTable.Rows.Add("UpperLimit", 7, 72, 0, "", "Upper limit");
+            dataTable.Rows.Add("NumLowerLimitExceeds", 7, 65, 1.0, "#", "Number of lower limit exceeds");
+            dataTable.Rows.Add("NumUpperLimitExceeds", 7, 73, 1.0, "#", "Number of upper limit exceeds");
+            dataTable.Rows.Add("DateBeginFirstLower", 7, 66, 0, "", "Date (/time) of begin first lower");
+            dataTable.Rows.Add("DateEndFirstLower", 7, 67, 0, "", "Date (/time) of end first lower");
+            dataTable.Rows.Add("DateBeginLastLower", 7, 70, 0, "", "Date (/time) of begin last lower");
+            dataTable.Rows.Add("DateEndLastLower", 7, 71, 0, "", "Date (/time) of end last lower");
+            dataTable.Rows.Add("DateBeginFirstUpper", 7, 74, 0, "", "Date (/time) of begin first upper");
+            dataTable.Rows.Add("DateEndFirstUpper", 7, 75, 0, "", "Date (/time) of end first upper");
+            dataTable.Rows.Add("DateBeginLastUpper", 7, 78, 0, "", "Date (/time) of begin last upper");
+            dataTable.Rows.Add("DateEndLastUpper", 7, 79, 0, "", "Date (/time) of end last upper");
+            dataTable.Rows.Add("DurationLimitExceedFirstLower_0", 7, 80, 0, "", "Duration of limit exceed first lower 0");
+            dataTable.Rows.Add("DurationLimitExceedFirstLower_1", 7, 81, 0, "", "Duration of limit exceed first lower 1");
+            dataTable.Rows.Add("DurationLimitExceedFirstLower_2", 7, 82, 0, "", "Duration of limit exceed first lower 2");
+            dataTable.Rows.Add("DurationLimitExceedFirstLower_3", 7, 83, 0, "", "Duration of limit exceed first lower 3");
+            dataTable.Rows.Add("DurationLimitExceedLastLower_0", 7, 84, 0, "", "Duration of limit exceed last lower 0");
+            dataTable.Rows.Add("DurationLimitExceedLastLower_1", 7, 85, 0, "", "Duration of limit exceed last lower 1");
+            dataTable.Rows.Add("DurationLimitExceedLastLower_2", 7, 86, 0, "", "Duration of limit exceed last lower 2");
+            dataTable.Rows.Add("DurationLimitExceedLastLower_3", 7, 87, 0, "", "Duration of limit exceed last lower 3");
+            dataTable.Rows.Add("DurationLimitExceedFirstUpper_0", 7, 88, 0, "", "Duration of limit exceed first upper 0");
+            dataTable.Rows.Add("DurationLimitExceedFirstUpper_1", 7, 89, 0, "", "Duration of limit exceed first upper 1");
+            dataTable.Rows.Add("DurationLimitExceedFirstUpper_2", 7, 90, 0, "", "Duration of limit exceed first upper 2");
+            dataTable.Rows.Add("DurationLimitExceedFirstUpper_3", 7, 91, 0, "", "Duration of limit exceed first upper 3");
+            dataTable.Rows.Add("DurationLimitExceedLastUpper_0", 7, 92, 0, "", "Duration of limit exceed last upper 0");
+            dataTable.Rows.Add("DurationLimitExceedLastUpper_1", 7, 93, 0, "", "Duration of limit exceed last upper 1");
+            dataTable.Rows.Add("DurationLimitExceedLastUpper_2", 7, 94, 0, "", "Duration of limit exceed last upper 2");
+            dataTable.Rows.Add("DurationLimitExceedLastUpper_3", 7, 95, 0, "", "Duration of limit exceed last upper 3");
+            dataTable.Rows.Add("DurationOfFirst_0", 7, 96, 0, "", "Duration of first 0");
+            dataTable.Rows.Add("DurationOfFirst_1", 7, 97, 0, "", "Duration of first 1");
+            dataTable.Rows.Add("DurationOfFirst_2", 7, 98, 0, "", "Duration of first 2");
+            dataTable.Rows.Add("DurationOfFirst_3", 7, 99, 0, "", "Duration of first 3");
+            dataTable.Rows.Add("DurationOfLast_0", 7, 100, 0, "", "Duration of last 0");
+            dataTable.Rows.Add("DurationOfLast_1", 7, 101, 0, "", "Duration of last 1");
+            dataTable.Rows.Add("DurationOfLast_2", 7, 102, 0, "", "Duration of last 2");
+            dataTable.Rows.Add("DurationOfLast_3", 7, 103, 0, "", "Duration of last 3");
+            dataTable.Rows.Add("ValueDuringLowerLimitExceed", 7, 104, 0, "", "Value during lower limit exceed");
+            dataTable.Rows.Add("ValueDuringUpperLimitExceed", 7, 108, 0, "", "Value during upper limit exceed");
+            dataTable.Rows.Add("ValueLeakage", 7, 105, 0, "", "Leakage value");
+            dataTable.Rows.Add("ValueOverflow", 7, 109, 0, "", "Overflow value");
+            dataTable.Rows.Add("DateOfBeginFirst", 7, 106, 0, "", "Date (/time) of begin first");
+            dataTable.Rows.Add("DateOfEndFirst", 7, 107, 0, "", "Date (/time) of end first");
+            dataTable.Rows.Add("DateOfBeginLast", 7, 110, 0, "", "Date (/time) of begin last");
+            dataTable.Rows.Add("DateOfEndLast", 7, 111, 0, "", "Date (/time) of end last");
             // Multiplicative correction factors, codes 112..119, with exponent (code & 7) - 6.
             // Code 118 gives 1.0 and code 119 gives 10.
-            dataTable.Rows.Add((object)"CorrectionFactor_E-6", (object)7, (object)112, (object)1E-06, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E-5", (object)7, (object)113, (object)1E-05, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E-4", (object)7, (object)114, (object)0.0001, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E-3", (object)7, (object)115, (object)0.001, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E-2", (object)7, (object)116, (object)0.01, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E-1", (object)7, (object)117, (object)0.1, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E+0", (object)7, (object)118, (object)1.0, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"CorrectionFactor_E+1", (object)7, (object)119, (object)10.0, (object)"", (object)"Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-6", 7, 112, 1E-06, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-5", 7, 113, 1E-05, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-4", 7, 114, 0.0001, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-3", 7, 115, 0.001, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-2", 7, 116, 0.01, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E-1", 7, 117, 0.1, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E+0", 7, 118, 1.0, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("CorrectionFactor_E+1", 7, 119, 10.0, "", "Multiplicative correction factor");
             // Additive correction constants, codes 120..123, with exponent (code & 3) - 3.
-            dataTable.Rows.Add((object)"CorrectionConstant_E-3", (object)7, (object)120, (object)0.001, (object)"", (object)"Additive correction constant");
-            dataTable.Rows.Add((object)"CorrectionConstant_E-2", (object)7, (object)121, (object)0.01, (object)"", (object)"Additive correction constant");
-            dataTable.Rows.Add((object)"CorrectionConstant_E-1", (object)7, (object)122, (object)0.1, (object)"", (object)"Additive correction constant");
-            dataTable.Rows.Add((object)"CorrectionConstant_E+0", (object)7, (object)123, (object)1.0, (object)"", (object)"Additive correction constant");
+            dataTable.Rows.Add("CorrectionConstant_E-3", 7, 120, 0.001, "", "Additive correction constant");
+            dataTable.Rows.Add("CorrectionConstant_E-2", 7, 121, 0.01, "", "Additive correction constant");
+            dataTable.Rows.Add("CorrectionConstant_E-1", 7, 122, 0.1, "", "Additive correction constant");
+            dataTable.Rows.Add("CorrectionConstant_E+0", 7, 123, 1.0, "", "Additive correction constant");
             // This factor stands apart from the 112..119 range at code 125 with scale 1000, so its
             // scale does not follow the exponent pattern above.
-            dataTable.Rows.Add((object)"CorrectionFactor_E+3", (object)7, (object)125, (object)1000.0, (object)"", (object)"Multiplicative correction factor");
-            dataTable.Rows.Add((object)"ValueFuture", (object)7, (object)126, (object)0, (object)"", (object)"Future value");
-            dataTable.Rows.Add((object)"Man_Specific_Combi", (object)7, (object)127, (object)0, (object)"", (object)"Next VIFE's and data of this block are manufacturer specific");
+            dataTable.Rows.Add("CorrectionFactor_E+3", 7, 125, 1000.0, "", "Multiplicative correction factor");
+            dataTable.Rows.Add("ValueFuture", 7, 126, 0, "", "Future value");
+            dataTable.Rows.Add("Man_Specific_Combi", 7, 127, 0, "", "Next VIFE's and data of this block are manufacturer specific");
             // Error rows use table type 9 and action rows table type 8. Their codes restart at 0
             // and overlap the other tables, so lookups must pass the right table type.
-            dataTable.Rows.Add((object)"DIF_Error_None", (object)9, (object)0, (object)0, (object)"", (object)"Error DIF none");
-            dataTable.Rows.Add((object)"DIF_Error_TooManyDIFEs", (object)9, (object)1, (object)0, (object)"", (object)"Error DIF - to many DIFE's (max 10)");
-            dataTable.Rows.Add((object)"DIF_Error_StorageNumber", (object)9, (object)2, (object)0, (object)"", (object)"Error DIF - storage number not implemented");
-            dataTable.Rows.Add((object)"DIF_Error_UnitNumber", (object)9, (object)3, (object)0, (object)"", (object)"Error DIF - unit number not implemented");
-            dataTable.Rows.Add((object)"DIF_Error_TarrifNumber", (object)9, (object)4, (object)0, (object)"", (object)"Error DIF - tariff number not implemented");
-            dataTable.Rows.Add((object)"DIF_Error_Function", (object)9, (object)5, (object)0, (object)"", (object)"Error DIF - function not implemented");
-            dataTable.Rows.Add((object)"DIF_Error_DataClass", (object)9, (object)6, (object)0, (object)"", (object)"Error DIF - data class not implemented");
-            dataTable.Rows.Add((object)"DIF_Error_DataSize", (object)9, (object)7, (object)0, (object)"", (object)"Error DIF - data size not implemented");
+            dataTable.Rows.Add("DIF_Error_None", 9, 0, 0, "", "Error DIF none");
+            dataTable.Rows.Add("DIF_Error_TooManyDIFEs", 9, 1, 0, "", "Error DIF - to many DIFE's (max 10)");
+            dataTable.Rows.Add("DIF_Error_StorageNumber", 9, 2, 0, "", "Error DIF - storage number not implemented");
+            dataTable.Rows.Add("DIF_Error_UnitNumber", 9, 3, 0, "", "Error DIF - unit number not implemented");
+            dataTable.Rows.Add("DIF_Error_TarrifNumber", 9, 4, 0, "", "Error DIF - tariff number not implemented");
+            dataTable.Rows.Add("DIF_Error_Function", 9, 5, 0, "", "Error DIF - function not implemented");
+            dataTable.Rows.Add("DIF_Error_DataClass", 9, 6, 0, "", "Error DIF - data class not implemented");
+            dataTable.Rows.Add("DIF_Error_DataSize", 9, 7, 0, "", "Error DIF - data size not implemented");
             // Error codes are not contiguous. Codes 8..10, 16..20 and 25..27 have no rows, so a
             // lookup for them throws.
-            dataTable.Rows.Add((object)"VIF_Error_TooManyVIFEs", (object)9, (object)11, (object)0, (object)"", (object)"Error VIF - to many VIFE's (max 10)");
-            dataTable.Rows.Add((object)"VIF_Error_IllegalGroup", (object)9, (object)12, (object)0, (object)"", (object)"Error VIF - illegal VIF group");
-            dataTable.Rows.Add((object)"VIF_Error_IllegalExponent", (object)9, (object)13, (object)0, (object)"", (object)"Error VIF - illegal VIF exponent");
-            dataTable.Rows.Add((object)"VIF_Error_Mismatch", (object)9, (object)14, (object)0, (object)"", (object)"Error VIF - VIF/DIF mismatch");
-            dataTable.Rows.Add((object)"VIF_Error_Action", (object)9, (object)15, (object)0, (object)"", (object)"Error VIF - action not implemented");
-            dataTable.Rows.Add((object)"Data_Error_NoData", (object)9, (object)21, (object)0, (object)"", (object)"Error Data - no data available");
-            dataTable.Rows.Add((object)"Data_Error_Overflow", (object)9, (object)22, (object)0, (object)"", (object)"Error Data - overflow");
-            dataTable.Rows.Add((object)"Data_Error_Underflow", (object)9, (object)23, (object)0, (object)"", (object)"Error Data - underflow");
-            dataTable.Rows.Add((object)"Data_Error_Data", (object)9, (object)24, (object)0, (object)"", (object)"Error Data - data error");
-            dataTable.Rows.Add((object)"Other_Error_EndOfRecord", (object)9, (object)28, (object)0, (object)"", (object)"Error Other - permature end of record");
+            dataTable.Rows.Add("VIF_Error_TooManyVIFEs", 9, 11, 0, "", "Error VIF - to many VIFE's (max 10)");
+            dataTable.Rows.Add("VIF_Error_IllegalGroup", 9, 12, 0, "", "Error VIF - illegal VIF group");
+            dataTable.Rows.Add("VIF_Error_IllegalExponent", 9, 13, 0, "", "Error VIF - illegal VIF exponent");
+            dataTable.Rows.Add("VIF_Error_Mismatch", 9, 14, 0, "", "Error VIF - VIF/DIF mismatch");
+            dataTable.Rows.Add("VIF_Error_Action", 9, 15, 0, "", "Error VIF - action not implemented");
+            dataTable.Rows.Add("Data_Error_NoData", 9, 21, 0, "", "Error Data - no data available");
+            dataTable.Rows.Add("Data_Error_Overflow", 9, 22, 0, "", "Error Data - overflow");
+            dataTable.Rows.Add("Data_Error_Underflow", 9, 23, 0, "", "Error Data - underflow");
+            dataTable.Rows.Add("Data_Error_Data", 9, 24, 0, "", "Error Data - data error");
+            dataTable.Rows.Add("Other_Error_EndOfRecord", 9, 28, 0, "", "Error Other - permature end of record");
             // Action rows under table type 8 cover codes 0..13 with no gaps.
-            dataTable.Rows.Add((object)"Action_Write", (object)8, (object)0, (object)0, (object)"", (object)"Action - replace old with new data");
-            dataTable.Rows.Add((object)"Action_Add", (object)8, (object)1, (object)0, (object)"", (object)"Action - add data to old data");
-            dataTable.Rows.Add((object)"Action_Subtract", (object)8, (object)2, (object)0, (object)"", (object)"Action - subtract data from old data");
-            dataTable.Rows.Add((object)"Action_OR", (object)8, (object)3, (object)0, (object)"", (object)"Action - data OR old data");
-            dataTable.Rows.Add((object)"Action_AND", (object)8, (object)4, (object)0, (object)"", (object)"Action - data AND old data");
-            dataTable.Rows.Add((object)"Action_XOR", (object)8, (object)5, (object)0, (object)"", (object)"Action - data XOR old data");
-            dataTable.Rows.Add((object)"Action_ANDNOT", (object)8, (object)6, (object)0, (object)"", (object)"Action - data AND NOT old data");
-            dataTable.Rows.Add((object)"Action_Clear", (object)8, (object)7, (object)0, (object)"", (object)"Action - set data to zero");
-            dataTable.Rows.Add((object)"Action_AddEntry", (object)8, (object)8, (object)0, (object)"", (object)"Action - create a new data record");
-            dataTable.Rows.Add((object)"Action_DeleteEntry", (object)8, (object)9, (object)0, (object)"", (object)"Action - delete an existing data record");
-            dataTable.Rows.Add((object)"Action_Delayed", (object)8, (object)10, (object)0, (object)"", (object)"Action - execute after message with CI=5Ch is received");
-            dataTable.Rows.Add((object)"Action_Freeze", (object)8, (object)11, (object)0, (object)"", (object)"Action - freeze data to storage number");
-            dataTable.Rows.Add((object)"Action_AddReadout", (object)8, (object)12, (object)0, (object)"", (object)"Action - add data record to RSP_UD");
-            dataTable.Rows.Add((object)"Action_DeleteReadout", (object)8, (object)13, (object)0, (object)"", (object)"Action - delete data record from RSP_UD");
+            dataTable.Rows.Add("Action_Write", 8, 0, 0, "", "Action - replace old with new data");
+            dataTable.Rows.Add("Action_Add", 8, 1, 0, "", "Action - add data to old data");
+            dataTable.Rows.Add("Action_Subtract", 8, 2, 0, "", "Action - subtract data from old data");
+            dataTable.Rows.Add("Action_OR", 8, 3, 0, "", "Action - data OR old data");
+            dataTable.Rows.Add("Action_AND", 8, 4, 0, "", "Action - data AND old data");
+            dataTable.Rows.Add("Action_XOR", 8, 5, 0, "", "Action - data XOR old data");
+            dataTable.Rows.Add("Action_ANDNOT", 8, 6, 0, "", "Action - data AND NOT old data");
+            dataTable.Rows.Add("Action_Clear", 8, 7, 0, "", "Action - set data to zero");
+            dataTable.Rows.Add("Action_AddEntry", 8, 8, 0, "", "Action - create a new data record");
+            dataTable.Rows.Add("Action_DeleteEntry", 8, 9, 0, "", "Action - delete an existing data record");
+            dataTable.Rows.Add("Action_Delayed", 8, 10, 0, "", "Action - execute after message with CI=5Ch is received");
+            dataTable.Rows.Add("Action_Freeze", 8, 11, 0, "", "Action - freeze data to storage number");
+            dataTable.Rows.Add("Action_AddReadout", 8, 12, 0, "", "Action - add data record to RSP_UD");
+            dataTable.Rows.Add("Action_DeleteReadout", 8, 13, 0, "", "Action - delete data record from RSP_UD");
             return dataTable;
         }
     }

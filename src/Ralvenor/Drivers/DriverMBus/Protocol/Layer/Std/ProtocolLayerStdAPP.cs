@@ -385,7 +385,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                     vdb.DIB.FunctionFieldType,
                     vdb.DIB.StorageNumber,
                     vdb.DIB.Tariff,
-                    vdb.DIB.DeviceUint);
+                    vdb.DIB.DeviceUnit);
 
                 // A global readout request is written as a DIB alone, with no VIB and no value.
                 if (vdb.DIB.DataType == Telegram_DIB.DataTypes.GlobalReadoutRequest)
@@ -752,7 +752,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                     vdb.DIB.FunctionFieldType,
                     vdb.DIB.StorageNumber,
                     vdb.DIB.Tariff,
-                    vdb.DIB.DeviceUint);
+                    vdb.DIB.DeviceUnit);
 
                 // Manufacturer specific data is written as a DIB followed by raw value bytes,
                 // without a VIB.
@@ -1098,7 +1098,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 MBusData_VDB dataBlock = new MBusData_VDB();
                 dataBlock.DIB = new MBusData_DIB();
                 dataBlock.DIB.DataType = DIB.DataType;
-                dataBlock.DIB.DeviceUint = DIB.DeviceUnit;
+                dataBlock.DIB.DeviceUnit = DIB.DeviceUnit;
                 dataBlock.DIB.Tariff = DIB.Tariff;
                 dataBlock.DIB.StorageNumber = DIB.StorageNumber;
                 dataBlock.DIB.FunctionFieldType = DIB.FunctionType;
@@ -1413,7 +1413,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 MBusData_VDB dataBlock = new MBusData_VDB();
                 dataBlock.DIB = new MBusData_DIB();
                 dataBlock.DIB.DataType = DIB.DataType;
-                dataBlock.DIB.DeviceUint = DIB.DeviceUnit;
+                dataBlock.DIB.DeviceUnit = DIB.DeviceUnit;
                 dataBlock.DIB.Tariff = DIB.Tariff;
                 dataBlock.DIB.StorageNumber = DIB.StorageNumber;
                 dataBlock.DIB.FunctionFieldType = DIB.FunctionType;
