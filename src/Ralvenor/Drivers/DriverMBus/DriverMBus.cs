@@ -229,8 +229,6 @@ namespace Ralvenor.Drivers.DriverMBus
             // parameter is MBusData
             MBusData mbusDatagram = message.LayerData as MBusData;
 
-            byte[] switchData = mbusDatagram.UserData;
-
             traceMessageLevel(1, layerName, mbusDatagram.Command.ToString(), TraceDirections.trcIn);
 
             // switch command

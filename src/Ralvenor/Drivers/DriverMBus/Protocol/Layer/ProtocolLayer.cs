@@ -139,16 +139,16 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer
                     // A processing failure is not rethrown; it is wrapped as an InternalUp error
                     // message and queued to this same layer, so processMessage handles its own
                     // errors.
-                    ProtocolLayerMessage message2 = new ProtocolLayerMessage();
+                    ProtocolLayerMessage errorMessage = new ProtocolLayerMessage();
 
-                    message2.MessageType = ProtocolLayerMessage.MessageTypes.InternalUp;
-                    message2.MessageKind = ProtocolLayerMessage.MessageKinds.Error;
-                    message2.LayerData = new DriverData();
-                    message2.LayerData.DriverException = ex;
+                    errorMessage.MessageType = ProtocolLayerMessage.MessageTypes.InternalUp;
+                    errorMessage.MessageKind = ProtocolLayerMessage.MessageKinds.Error;
+                    errorMessage.LayerData = new DriverData();
+                    errorMessage.LayerData.DriverException = ex;
 
                     // If processing the error message throws again, another error message is
                     // queued, so a layer that always throws keeps looping on errors.
-                    this.messageQueue.Enqueue(message2);
+                    this.messageQueue.Enqueue(errorMessage);
                 }
             }
         }

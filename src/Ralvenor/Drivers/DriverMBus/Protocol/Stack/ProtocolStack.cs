@@ -125,11 +125,11 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Stack
             while (layer != null)
             {
                 // Layers that do not implement IMBusLayerSetup are skipped without error.
-                IMBusLayerSetup parameterTypes = layer as IMBusLayerSetup;
+                IMBusLayerSetup layerSetup = layer as IMBusLayerSetup;
 
-                if (parameterTypes != null)
+                if (layerSetup != null)
                 {
-                    parameterTypes.Set(parameterType, parameterValue);
+                    layerSetup.Set(parameterType, parameterValue);
                 }
 
                 layer = layer.LowerLayer;

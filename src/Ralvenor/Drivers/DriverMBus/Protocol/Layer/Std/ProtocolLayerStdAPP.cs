@@ -375,7 +375,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             layerData.FunctionCode = FunctionCodes.MasterSendUserData;
 
             // Here is all the logic to generate the application layer data
-            MemoryStream ou = new MemoryStream();
+            MemoryStream mem = new MemoryStream();
             // If a block throws partway through, nothing is sent, even for the blocks already
             // written to the stream.
             foreach (MBusData_VDB vdb in data.DataBlocks)
@@ -390,7 +390,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 // A global readout request is written as a DIB alone, with no VIB and no value.
                 if (vdb.DIB.DataType == Telegram_DIB.DataTypes.GlobalReadoutRequest)
                 {
-                    dib.DIB.WriteTo(ou);
+                    dib.DIB.WriteTo(mem);
                     continue;
                 }
 
@@ -404,8 +404,8 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 if (vdb.DIB.DataType == Telegram_DIB.DataTypes.ManufacturerSpecificData)
                 {
                     Telegram_VAL VALManSpec = new Telegram_VAL(vdb.DIB.DataType, vdb.UD_DataValue);
-                    dib.DIB.WriteTo(ou);
-                    VALManSpec.VAL.WriteTo(ou);
+                    dib.DIB.WriteTo(mem);
+                    VALManSpec.VAL.WriteTo(mem);
                     continue;
                 }
                 if (vdb.DIB.DataType == Telegram_DIB.DataTypes.MoreManufacturerSpecificData)
@@ -433,13 +433,13 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 {
                     VAL = new Telegram_VAL(vdb.DIB.DataType, vdb.UD_DataValue);
                 }
-                dib.DIB.WriteTo(ou);
-                vib.StreamVIB.WriteTo(ou);
-                VAL.VAL.WriteTo(ou);
+                dib.DIB.WriteTo(mem);
+                vib.StreamVIB.WriteTo(mem);
+                VAL.VAL.WriteTo(mem);
 
             }
             // ToArray copies exactly the bytes written. The stream is not reused after this.
-            layerData.UserData = ou.ToArray();
+            layerData.UserData = mem.ToArray();
 
            
             // Send the message out
@@ -1176,76 +1176,76 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
         private void incomingSND_UD(LayerDataDLL data)
         {
             // Check for ApplicationReset Media Access Header Bytes 50 04
-            if (data.FieldCI == 0x50)//Application_Reset
+            if (data.FieldCI == (byte)InformationCodes.ApplicationReset)//Application_Reset
             {
                 incomingApplicationReset(data);
                 return;
             }
 
             // Check for SynchronizeAction  0x5C
-            if (data.FieldCI == 0x5C)
+            if (data.FieldCI == (byte)InformationCodes.SynchronizeAction)
             {
                 incomingSynchronizeAction(data);
                 return;
             }
 
             // Check for Media Access Header (0x51)
-            if (data.FieldCI == 0x51)
+            if (data.FieldCI == (byte)InformationCodes.MasterDataSend)
             {
                 incomingSND_UDVarData(data);
                 return;
             }
 
             // Check for Media Access Header Bytes 52 
-            if (data.FieldCI == 0x52)
+            if (data.FieldCI == (byte)InformationCodes.SelectionOfSlaves)
             {
                 incomingSND_UDSLSEL(data);
                 return;
             }
             // Check for SetBaudrate 300   Media Access 0xb8
-            if (data.FieldCI == 0xB8)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud300)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud300);
                 return;
             }
             // Check for SetBaudrate 600   Media Access 0xb9
-            if (data.FieldCI == 0xB9)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud600)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud600);
                 return;
             }
             // Check for SetBaudrate 1200   Media Access 0xBa
-            if (data.FieldCI == 0xBA)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud1200)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud1200);
                 return;
             }
             // Check for SetBaudrate 2400   Media Access 0xBb
-            if (data.FieldCI == 0xBB)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud2400)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud2400);
                 return;
             }
             // Check for SetBaudrate 4800   Media Access 0xBc
-            if (data.FieldCI == 0xBC)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud4800)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud4800);
                 return;
             }
             // Check for SetBaudrate 9600   Media Access 0xBd
-            if (data.FieldCI == 0xBD)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud9600)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud9600);
                 return;
             }
             // Check for SetBaudrate 19200   Media Access 0xBe
-            if (data.FieldCI == 0xBE)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud19200)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud19200);
                 return;
             }
             // Check for SetBaudrate 38400   Media Access 0xbf
-            if (data.FieldCI == 0xBF)
+            if (data.FieldCI == (byte)InformationCodes.SetBaud38400)
             {
                 incomingSetBaudrate(data, MBusCommands.SetBaud38400);
                 return;
@@ -1365,7 +1365,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 layerData.Generation = data.UserData[6];
                 // The device code must be present in Telegram_DHTable, because the row's Name
                 // column is read.
-                DataRow row = Telegram_DHTable.FindRecord((int)data.UserData[7]);
+                DataRow row = Telegram_DHTable.FindRecord(data.UserData[7]);
                 layerData.Device = row["Name"].ToString();
                 // The fabrication number is "" unless the payload has exactly the 14-byte layout.
                 layerData.FabricationNumber = "";

@@ -23,7 +23,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
 				LayerDataDLL response = message.LayerData as LayerDataDLL;
 				if (response.FrameType != ProtocolLayerStdDLL.FrameTypes.SingleCharacter)
 				{
-					if (MBusBitConverter.Get_C_Field_Function(response.FieldC )==CFieldControl.C_FieldFunction.SND_UD && response.FieldA ==253 && response.FieldCI ==82)
+					if (MBusBitConverter.Get_C_Field_Function(response.FieldC )==CFieldControl.C_FieldFunction.SND_UD && response.FieldA == DriverMBus.ADDR_SECONDARY && response.FieldCI == (byte)InformationCodes.SelectionOfSlaves)
 					{
 						//Reserved device address is used to address devices by secondary address
 						traceMessageLevel(3,layerName,"Secondary addressing (address 253) request received", DriverBase4.TraceDirections.trcIn);

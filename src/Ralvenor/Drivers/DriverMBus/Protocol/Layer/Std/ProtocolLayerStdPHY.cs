@@ -180,13 +180,13 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             // Earlier partial data is dropped, so the result depends only on this string.
             clearReceiveBuffer();
 
-            byte[] hexNibbles = new byte[hexNibbleString.Length/2];
-            for (int i = 0; i < hexNibbles.Length; i++)
+            byte[] telegramBytes = new byte[hexNibbleString.Length/2];
+            for (int i = 0; i < telegramBytes.Length; i++)
             {
-                hexNibbles[i] = Convert.ToByte(hexNibbleString.Substring(i * 2, 2), 16);
+                telegramBytes[i] = Convert.ToByte(hexNibbleString.Substring(i * 2, 2), 16);
             }
 
-            if (receiveDataComplete(hexNibbles))
+            if (receiveDataComplete(telegramBytes))
             {
                 // Compile a MessageBus message and send it to upper layer
                 ProtocolLayerMessage mbusMessage = new ProtocolLayerMessage(ProtocolLayerMessage.MessageTypes.Incoming);
@@ -241,7 +241,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             // 1st char incoming frame
 
             // Is it a "single character (E5h)" frame ?
-            if (receiveBuffer[0] == 0xE5)
+            if (receiveBuffer[0] == ProtocolLayerStdDLL.ACK)
             {
                 // Single character received!
                 dataComplete = true;
@@ -249,10 +249,10 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             else
             // Is it illegal "short frame" ?? There is no standard mode that transmits short frames containing only
             // 3 bytes (Although the default rule is the EN 13757-3)
-            if (receiveBuffer[0] == 0x10 && this.receiveBufferIdx > 4)
+            if (receiveBuffer[0] == ProtocolLayerStdDLL.SHORTSTART && this.receiveBufferIdx > 4)
             {
                 // Short frame must be complete (not tested) literally the correct end characters (16h) spoken
-                if (receiveBuffer[4] == 0x16)
+                if (receiveBuffer[4] == ProtocolLayerStdDLL.FRAMESTOP)
                 {
                     // A short frame is five bytes: start byte, three more bytes, then 16h at index
                     // 4.
@@ -261,11 +261,11 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             }
             else
             // Is it a "long frame" or a "control frame" ?
-            if (receiveBuffer[0] == 0x68 && this.receiveBufferIdx > 8)
+            if (receiveBuffer[0] == ProtocolLayerStdDLL.FRAMESTART && this.receiveBufferIdx > 8)
             {
                 // Long frame or control frame
                 // test if it must be a control frame ?
-                if (receiveBuffer[1] == 0x03 && receiveBuffer[8] == 0x16)
+                if (receiveBuffer[1] == 0x03 && receiveBuffer[8] == ProtocolLayerStdDLL.FRAMESTOP)
                 {
                     // Control frame character received!
                     dataComplete = true;
@@ -275,7 +275,7 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
                 {
                     // A long frame is the length byte plus 6. Example: L=0x03 gives 9 bytes, with
                     // 16h at index 8.
-                    if (receiveBuffer[receiveBuffer[1] + 5] == 0x16)
+                    if (receiveBuffer[receiveBuffer[1] + 5] == ProtocolLayerStdDLL.FRAMESTOP)
                     {
                         // Long frame
                         dataComplete = true;
@@ -316,14 +316,14 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
             if (message.MessageType == ProtocolLayerMessage.MessageTypes.Outgoing)
             {
                 // The outgoing LayerData must be a LayerDataPHY; otherwise transmit fails on null.
-                LayerDataPHY pyhData = message.LayerData as LayerDataPHY;
+                LayerDataPHY phyData = message.LayerData as LayerDataPHY;
 
                 // Clear the receive buffer from the MBus Interface to prevent that any queued (remaining) bytes
                 // are offered to the SMB Layer as incomming data.
                 clearReceiveBuffer();
 
                 // transmit
-                transmit(pyhData);
+                transmit(phyData);
             }
             else if (message.MessageType == ProtocolLayerMessage.MessageTypes.Incoming)
             {
@@ -338,24 +338,24 @@ namespace Ralvenor.Drivers.DriverMBus.Protocol.Layer.Std
         /// <summary>
         /// Arms echo suppression for exactly the number of bytes to send and then writes the frame.
         /// </summary>
-        private void transmit(LayerDataPHY pyhData)
+        private void transmit(LayerDataPHY phyData)
         {
             // trace
-            traceMessageLevel(3, layerName, buildTraceMessageFormat(pyhData.FrameData, 0, pyhData.FrameData.Length, "{0:X2}"), DriverBase4.TraceDirections.trcOut);
+            traceMessageLevel(3, layerName, buildTraceMessageFormat(phyData.FrameData, 0, phyData.FrameData.Length, "{0:X2}"), DriverBase4.TraceDirections.trcOut);
 
             // set remaining bytes
             if (driver.HasEcho)
             {
                 // This is set before Write, so echo bytes that arrive while Write runs are
                 // suppressed too.
-                driver.RemainingEchoBytes = pyhData.FrameData.Length;
+                driver.RemainingEchoBytes = phyData.FrameData.Length;
             }
             else
             {
                 driver.RemainingEchoBytes = 0;
             }
 
-            driver.Write(pyhData.FrameData);
+            driver.Write(phyData.FrameData);
         }
         #endregion
 
