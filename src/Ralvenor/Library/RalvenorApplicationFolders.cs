@@ -57,7 +57,7 @@ namespace Ralvenor.Library
 			return InitFolders("Example Vendor Ltd", productName, productVersion, true);
 		}
 
-		public static bool InitFolders(string companyName, string productName, string productVersion, bool boolSreatCommonApplicationData)
+		public static bool InitFolders(string companyName, string productName, string productVersion, bool createCommonApplicationData)
 		{
 			bool retVal = false;
 			try
@@ -68,7 +68,7 @@ namespace Ralvenor.Library
 				ProductVersion = productVersion;
 
 				// C:\Documents and Settings\All Users\Application Data\[CompanyName]\[ProductName]\[ProductVersion]
-				if (boolSreatCommonApplicationData)
+				if (createCommonApplicationData)
 				{
 					folderCommonApplicationData = createFolderCommonApplicationData();
 				}
@@ -154,13 +154,13 @@ namespace Ralvenor.Library
 
 		private static string createSpecialFolder(Environment.SpecialFolder folder)
 		{
-			string commonAppPath = Environment.GetFolderPath(folder);
-			string commandLognAppPath = string.Format("{0}\\{1}\\{2}\\{3}", commonAppPath, CompanyName, ProductName, ProductVersion);
-			if (!Directory.Exists(commandLognAppPath))
+			string specialFolderPath = Environment.GetFolderPath(folder);
+			string appFolderPath = string.Format("{0}\\{1}\\{2}\\{3}", specialFolderPath, CompanyName, ProductName, ProductVersion);
+			if (!Directory.Exists(appFolderPath))
 			{
-				Directory.CreateDirectory(commandLognAppPath);
+				Directory.CreateDirectory(appFolderPath);
 			}
-			return commandLognAppPath;
+			return appFolderPath;
 		}
 
 		#endregion Creation of and access to path strings

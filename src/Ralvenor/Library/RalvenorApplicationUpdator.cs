@@ -180,15 +180,15 @@ namespace Ralvenor.Library
 					}
 					if (retVal)
 					{
-						string txtFileName = "";
+						string changeHistUrl = "";
 						if (ChangeHistFile != null)
 						{
 							try
 							{
-								txtFileName = ConstProductUpdateInfoUrl + ChangeHistFile;
+								changeHistUrl = ConstProductUpdateInfoUrl + ChangeHistFile;
 								webClient = new WebClient();
 								string tempFileLocation = Path.Combine(getDefaultDownloadPath(), "vendor-app-update-info.txt");
-								webClient.DownloadFile(txtFileName, tempFileLocation);
+								webClient.DownloadFile(changeHistUrl, tempFileLocation);
 								using (TextReader tr = new StreamReader(tempFileLocation))
 								{
 									changeInfoTxt = tr.ReadToEnd();
@@ -206,10 +206,10 @@ namespace Ralvenor.Library
 							{
 								try
 								{
-									txtFileName = UpdateUri.AbsoluteUri.Substring(0, UpdateUri.AbsoluteUri.Length - 4) + ".txt";
+									changeHistUrl = UpdateUri.AbsoluteUri.Substring(0, UpdateUri.AbsoluteUri.Length - 4) + ".txt";
 									webClient = new WebClient();
 									string tempFileLocation = Path.Combine(getDefaultDownloadPath(), "vendor-app-update-info.txt");
-									webClient.DownloadFile(txtFileName, tempFileLocation);
+									webClient.DownloadFile(changeHistUrl, tempFileLocation);
 									using (TextReader tr = new StreamReader(tempFileLocation))
 									{
 										changeInfoTxt = tr.ReadToEnd();

@@ -74,8 +74,8 @@ namespace Ralvenor.Library
 		private void ShowSplash()
 		{
 			splashWindow = new RalvenorSplashWindow();
-			BitmapImage bi3 = new BitmapImage(imageUri);
-			splashWindow.LoadImage(bi3);
+			BitmapImage splashImage = new BitmapImage(imageUri);
+			splashWindow.LoadImage(splashImage);
 			splashWindow.Show();
 			while (!exitSplash)
 			{

@@ -185,11 +185,11 @@ namespace Ralvenor.Library.MVVM
         /// ButtonDefault must be assigned before Buttons. Owner must be set for CenterOwner
         /// placement.
         /// </summary>
-        public WindowMessage(Window onwer, String msg, String title, MessageButtons buttons, int buttonDefault, MessageImages image)
+        public WindowMessage(Window owner, String msg, String title, MessageButtons buttons, int buttonDefault, MessageImages image)
         {
             InitializeComponent();
             init();
-            this.Owner = onwer;
+            this.Owner = owner;
             this.Message = msg;
             this.TitleText = title;
             this.ButtonDefault = buttonDefault;
