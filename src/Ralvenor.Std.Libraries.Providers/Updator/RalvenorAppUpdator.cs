@@ -30,7 +30,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
 
         private string changeHistFile;
 
-        private bool isCancelled;
+        private bool isDownloadRunning;
 
         private WebClient webClient;
 
@@ -49,7 +49,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
 
         private string updateAppTargetDirectory = StringTable.GetString2();
 
-        private string updateHistOutCome = StringTable.GetString2();
+        private string changeHistText = StringTable.GetString2();
 
         /// <summary> </summary>
         /// <value> The update version. </value>
@@ -87,7 +87,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
         /// <param name="windowManager"> The main window.</param>
         public RalvenorAppUpdator(IWindowManager windowManager)
         {
-           this.windowManager = windowManager as IWindowManager;
+           this.windowManager = windowManager;
         }
 
         /// <summary> The delegate to close the related application instance.</summary>
@@ -261,7 +261,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                                 this.webClient.DownloadFile(tempChangeHistUrl, histFile);
                                 using (TextReader tr = new StreamReader(histFile))
                                 {
-                                    this.updateHistOutCome = tr.ReadToEnd();
+                                    this.changeHistText = tr.ReadToEnd();
                                 }
 
                                 // delete temp file
@@ -285,7 +285,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                                     this.webClient.DownloadFile(tempChangeHistUrl, histFile);
                                     using (TextReader tr = new StreamReader(histFile))
                                     {
-                                        this.updateHistOutCome = tr.ReadToEnd();
+                                        this.changeHistText = tr.ReadToEnd();
                                     }
 
                                     // delete temp file
@@ -328,14 +328,14 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                 return productName;
             }
 
-            string[] logAA = productName.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
+            string[] split = productName.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
 
-            if (logAA.Length != 2)
+            if (split.Length != 2)
             {
                 return productName;
             }
 
-            return logAA[0];
+            return split[0];
         }
         
         /// <summary> Compare to new software version. </summary>
@@ -363,7 +363,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                 result.NewVersionInfo = StringTable.GetString109();
             }
 
-            result.ChangedText = this.updateHistOutCome;
+            result.ChangedText = this.changeHistText;
 
             result.VersionCompareResult = currentApplication.CompareTo(this.NewVersion);
 
@@ -406,9 +406,9 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
             }
 
             //start downloading
-            if (!this.isCancelled)
+            if (!this.isDownloadRunning)
             {
-                this.isCancelled = true;
+                this.isDownloadRunning = true;
 
                 // populate filename (last part of URL)
                 string filename = Path.GetFileName(this.UpdateUri.AbsolutePath);
@@ -431,7 +431,7 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
                 finally
                 {
                     // ended, cancelled or failed: a later call may download again
-                    this.isCancelled = false;
+                    this.isDownloadRunning = false;
                 }
 
                 if (!downloadProgress.IsCancelled)
@@ -452,18 +452,18 @@ namespace Ralvenor.Std.Libraries.Providers.Updator
         private string GetLocalUpdateDirName()
         {
             // local user app data ...
-            string userDataFilenName = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
+            string updateDirName = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
 
             // add extra path...
-            userDataFilenName = Path.Combine(userDataFilenName, StringTable.GetString110());
+            updateDirName = Path.Combine(updateDirName, StringTable.GetString110());
 
             // create if necessary...
-            if (!Directory.Exists(userDataFilenName))
+            if (!Directory.Exists(updateDirName))
             {
-                Directory.CreateDirectory(userDataFilenName);
+                Directory.CreateDirectory(updateDirName);
             }
 
-            return userDataFilenName;
+            return updateDirName;
         }
 
         /// <summary> Releases the unmanaged resources used by the FileDownloader and
