@@ -11,7 +11,7 @@ namespace MBusTerminal.Tests
     /// The driver as a slave: requests are fed in, the MBusRequestHandler answers, and the answer
     /// frame is read from the trace.
     /// </summary>
-    public class SlaveJobTests
+    public class SlaveTests
     {
         [Fact]
         public void HandlerGetsRequestWithDataAndAnswersWithAckOrAlarm()
@@ -68,8 +68,8 @@ namespace MBusTerminal.Tests
                     IdentificationNumber = "12345678", ManufacturerIdentification = "KAM", Version = 1, DeviceType = "Water",
                     Status = Telegram_DH.DHStates.ErrorPowerLow, Signature = Telegram_DH.Signatures.NoEncryption,
                 };
-                answer.DataBlocks.Add(DriverJobTests.Block(Telegram_DIB.DataTypes.Integer32, "19", "1234"));
-                answer.DataBlocks.Add(DriverJobTests.Block(Telegram_DIB.DataTypes.Integer8, "253", "5", "23"));
+                answer.DataBlocks.Add(DriverTests.Block(Telegram_DIB.DataTypes.Integer32, "19", "1234"));
+                answer.DataBlocks.Add(DriverTests.Block(Telegram_DIB.DataTypes.Integer8, "253", "5", "23"));
                 run.Driver.MBusRequestHandler += (s, e) => run.Driver.ResponseUserData2(answer);
 
                 foreach (MBusCommands command in new[] { MBusCommands.SlaveVarDataRspH12, MBusCommands.SlaveVarDataRspH4 })

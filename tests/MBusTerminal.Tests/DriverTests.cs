@@ -9,7 +9,7 @@ using Xunit;
 
 namespace MBusTerminal.Tests
 {
-    public class DriverJobTests
+    public class DriverTests
     {
         [Fact]
         public void SlaveInitializationSendsSndNkeAndTakesE5AsNormalResponse()
